@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LayersAppV3.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [XamlFilePath("Views/ArTextTemplateView.xaml")]
+    public partial class ArTextTemplateView : ContentView
+    {
+        /// <summary>
+        /// The panel starts at opacity zero; FadeArBehavior drives its visibility from the bound
+        /// Text.
+        /// </summary>
+        public ArTextTemplateView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LayersAppV3.Core.Mvvm.Interfaces
+{
+    public interface IPlatformHelper
+    {
+        void OpenSettings();
+    }
+}

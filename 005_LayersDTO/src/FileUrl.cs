@@ -1,0 +1,9 @@
+namespace LayersDTO;
+
+/// <summary>
+/// Wraps a single URL string.
+/// </summary>
+public class FileUrl
+{
+    public string UrlString { get; set; }
+}

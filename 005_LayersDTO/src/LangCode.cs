@@ -1,0 +1,9 @@
+namespace LayersDTO;
+
+/// <summary>
+/// Wraps a single language code.
+/// </summary>
+public class LangCode
+{
+    public string Code { get; set; }
+}

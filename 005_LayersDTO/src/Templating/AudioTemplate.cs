@@ -1,0 +1,10 @@
+namespace LayersDTO.Templating
+{
+    /// <summary>
+    /// Fixed to AudioTemplateId.
+    /// </summary>
+    public class AudioTemplate : BaseTemplate
+    {
+        public override TemplateId TemplateId => TemplateId.AudioTemplateId;
+    }
+}

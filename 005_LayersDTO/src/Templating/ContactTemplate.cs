@@ -1,0 +1,10 @@
+namespace LayersDTO.Templating
+{
+    /// <summary>
+    /// Fixed to ContactTemplateId.
+    /// </summary>
+    public class ContactTemplate : BaseTemplate
+    {
+        public override TemplateId TemplateId => TemplateId.ContactTemplateId;
+    }
+}

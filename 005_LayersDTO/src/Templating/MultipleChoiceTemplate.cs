@@ -1,0 +1,10 @@
+namespace LayersDTO.Templating
+{
+    /// <summary>
+    /// Fixed to MultipleChoiceTemplateId.
+    /// </summary>
+    public class MultipleChoiceTemplate : BaseTemplate
+    {
+        public override TemplateId TemplateId => TemplateId.MultipleChoiceTemplateId;
+    }
+}

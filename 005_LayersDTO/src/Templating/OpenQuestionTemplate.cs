@@ -1,0 +1,10 @@
+namespace LayersDTO.Templating
+{
+    /// <summary>
+    /// Fixed to OpenQuestionTemplateId.
+    /// </summary>
+    public class OpenQuestionTemplate : BaseTemplate
+    {
+        public override TemplateId TemplateId => TemplateId.OpenQuestionTemplateId;
+    }
+}

@@ -1,0 +1,10 @@
+namespace LayersDTO.Templating
+{
+    /// <summary>
+    /// Fixed to TextTemplateId.
+    /// </summary>
+    public class TextTemplate : BaseTemplate
+    {
+        public override TemplateId TemplateId => TemplateId.TextTemplateId;
+    }
+}

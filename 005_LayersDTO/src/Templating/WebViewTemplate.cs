@@ -1,0 +1,10 @@
+namespace LayersDTO.Templating
+{
+    /// <summary>
+    /// Fixed to WebViewTemplateId.
+    /// </summary>
+    public class WebViewTemplate : BaseTemplate
+    {
+        public override TemplateId TemplateId => TemplateId.WebViewTemplateId;
+    }
+}
