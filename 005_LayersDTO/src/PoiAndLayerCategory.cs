@@ -1,32 +1,32 @@
 namespace LayersDTO;
 
 /// <summary>
-/// Shared by POIs and layers. IsPoiSet and IsLayerSet say which of the two use it.
+/// Shared by POIs and layers. The game's own categories (99-101) pick the question, right and
+/// wrong markers; each has the names the app uses for it.
 /// </summary>
-public class PoiAndLayerCategory
+public enum PoiAndLayerCategory
 {
+    HistoricCategory = 1,
+    FoodAndDrinkCategory = 2,
+    NatureCategory = 3,
+    RecreationCategory = 4,
+    CultureCategory = 5,
+    ServicesCategory = 6,
+    SmartCityCategory = 7,
+    OtherCategory = 8,
 
-    #region Properties
+    _99_user_crossing = 99,
+    Question = _99_user_crossing,
+    Game = _99_user_crossing,
+    Unanswered = _99_user_crossing,
 
-    public int Id { get; set; }
+    _100_crossing_true = 100,
+    CorrectQuestion = _100_crossing_true,
+    AnsweredRight = _100_crossing_true,
+    QuestionRight = _100_crossing_true,
 
-    /// <summary>
-    /// Newtonsoft uses camelCase keys here, but Id keeps its default name.
-    /// </summary>
-    [Newtonsoft.Json.JsonProperty(PropertyName = "name")]
-    public string Name { get; set; }
-
-    [Newtonsoft.Json.JsonProperty(PropertyName = "poiUrl")]
-    public string PoiUrl { get; set; }
-
-    [Newtonsoft.Json.JsonProperty(PropertyName = "poiSelectedUrl")]
-    public string PoiSelectedUrl { get; set; }
-
-    [Newtonsoft.Json.JsonProperty(PropertyName = "isPoiSet")]
-    public bool IsPoiSet { get; set; }
-
-    [Newtonsoft.Json.JsonProperty(PropertyName = "isLayerSet")]
-    public bool IsLayerSet { get; set; }
-
-    #endregion
+    _101_crossing_false = 101,
+    IncorrectQuestion = _101_crossing_false,
+    AnsweredWrong = _101_crossing_false,
+    QuestionWrong = _101_crossing_false
 }

@@ -10,7 +10,11 @@ namespace LayersDTO
     {
         Route = 1,
         Education = 2,
-        Event = 4
+        Event = 4,
+
+        RouteLayer = Route,
+        EventLayer = Event,
+        GameLayer = 8
     }
 
     /// <summary>
@@ -135,6 +139,16 @@ namespace LayersDTO
         /// Route that belongs to a national initiative
         /// </summary>
         ProvinceManagedRoute = 3,
+
+        Main = 4,
+        Alternative = 5,
+        Car = 6,
+        Bike = 7,
+        MTBWalking = 8,
+        Electrical = 9,
+
+        Driving = Car,
+        Walking = MTBWalking
     }
 
     /// <summary>
@@ -175,7 +189,29 @@ namespace LayersDTO
         /// <summary>
         /// Miscellaneous POI that does not fit in any other specified type.
         /// </summary>
-        OtherTwo
+        OtherTwo,
+
+        // Zero is the plain POI.
+        Unkown = Other,
+        Default = Other,
+        Poi = Other,
+
+        Ar = 7,
+        AR = Ar,
+        ArCollectable,
+        ArImage,
+        ArInfo,
+        ArSkiTrack,
+        Beacon,
+        Challenge,
+        Dynamic,
+        GrabAndGoArGame,
+        HuntingShowArGame,
+        Pleb,
+        RouteNode,
+        Story,
+        MULTILAYERS,
+        OUTREMER
     }
 
     /// <summary>
@@ -238,7 +274,18 @@ namespace LayersDTO
         NotAnswered = 0,
         GoodAnswer = 1,
         BadAnswer = 2,
-        Submitted = 3
+        Submitted = 3,
+
+        Empty = NotAnswered,
+        Default = NotAnswered,
+        Correct = GoodAnswer,
+        Wrong = BadAnswer,
+        Incorrect = BadAnswer,
+        Current = 4,
+        Selected = Current,
+        // The right answer shown after a wrong one was submitted.
+        FillIn = 5,
+        AfterSubmitCorrect = FillIn
     }
 
     public enum DiscountCodeState
@@ -300,5 +347,58 @@ namespace LayersDTO
         ImageAndMessage = 1,
         MessageOnly = 2,
         ImageOnly = 3,
+    }
+
+    public enum CustomStatusCode
+    {
+        Ok = 0,
+        Failed = 1
+    }
+
+    /// <summary>
+    /// Occupancy of a POI; the views read it as 0, 1 and 2.
+    /// </summary>
+    public enum TrafficStatus
+    {
+        NoTraffic = 0,
+        ModerateTraffic = 1,
+        HighTraffic = 2,
+
+        Available = NoTraffic,
+        Busy = ModerateTraffic,
+        Full = HighTraffic,
+
+        LOW = NoTraffic,
+        MEDIUM = ModerateTraffic,
+        HIGH = HighTraffic
+    }
+
+    public enum TypeOfReport
+    {
+        none = 0,
+        spam = 1,
+        innaproprate = 2,
+        incorrect = 3
+    }
+
+    public enum QuickLayerType
+    {
+        Discover = 0,
+        Routes = 1,
+        Games = 2
+    }
+
+    /// <summary>
+    /// State of a personal POI as its sender sees it.
+    /// </summary>
+    public enum PersonalPoiStatus
+    {
+        Pending = 0,
+        Expired = 1,
+        Opened = 2
+    }
+
+    public enum ServiceErrorCode
+    {
     }
 }

@@ -1,0 +1,6 @@
+namespace LayersDTO.Templating.Api
+{
+    public interface IApiTemplate : LayersDTO.LayersApi.IBaseApiTemplate
+    {
+    }
+}
