@@ -2,7 +2,8 @@ namespace LayersDTO.Templating
 {
     /// <summary>
     /// Kind of a template. The app's pages use the short names; each is the same value as the
-    /// template class's id. The question kinds are the ones AnswerLogic counts as questions.
+    /// template class's id. Multiple choice and photo assignment are the kinds that AnswerLogic
+    /// counts as questions: both carry the question id where it reads it.
     /// </summary>
     public enum TemplateId
     {
@@ -29,7 +30,6 @@ namespace LayersDTO.Templating
         Contact = ContactTemplateId,
 
         Question = MultipleChoiceTemplateId,
-        SlotQuestionWithAnswer = OpenQuestionTemplateId,
         SlotQuestion = PhotoAssignmentId,
         MultiplePhotoQuestion = PhotoAssignmentId,
 
@@ -49,7 +49,8 @@ namespace LayersDTO.Templating
         ArObjectTriggerId = 24,
         ArPickupItem = 25,
         ArItemController = 26,
-        ARLogBookTemplateV3 = 27
+        ARLogBookTemplateV3 = 27,
+        SlotQuestionWithAnswer = 28
     }
 
     /// <summary>
