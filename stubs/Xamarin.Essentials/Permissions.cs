@@ -45,6 +45,10 @@ namespace Xamarin.Essentials
         {
         }
 
+        public class LocationAlways : BasePermission
+        {
+        }
+
         public class StorageRead : BasePermission
         {
         }

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Essentials (its served build only throws): a screenshot result holding the
-// PNG bytes of a capture.
+// PNG bytes of a capture, taken by the phone stand-in's drawing of its screen.
+using System;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -8,6 +9,24 @@ namespace Xamarin.Essentials
     public enum ScreenshotFormat
     {
         Png
+    }
+
+    public static class Screenshot
+    {
+        /// <summary>
+        /// Set by the phone stand-in: draws the screen and returns it as PNG bytes. While unset,
+        /// this device cannot take screenshots.
+        /// </summary>
+        public static Func<byte[]> Capture { get; set; }
+
+        public static bool IsCaptureSupported => Capture != null;
+
+        public static Task<ScreenshotResult> CaptureAsync()
+        {
+            if (Capture == null)
+                throw new NotSupportedException("This device cannot take screenshots.");
+            return Task.FromResult(new ScreenshotResult(Capture()));
+        }
     }
 
     public class ScreenshotResult

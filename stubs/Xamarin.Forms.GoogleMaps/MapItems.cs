@@ -45,6 +45,8 @@ namespace Xamarin.Forms.GoogleMaps
         public object Tag { get; set; }
         public BitmapDescriptor Icon { get; set; }
         public int ZIndex { get; set; }
+        /// <summary>Degrees clockwise that the icon is turned.</summary>
+        public float Rotation { get; set; }
     }
 
     public class Polyline

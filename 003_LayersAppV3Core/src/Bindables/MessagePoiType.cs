@@ -8,6 +8,7 @@ namespace LayersAppV3.Core.Bindables
         Sent,
         Read,
         NewMessage,
-        All
+        All,
+        New = NewMessage
     }
 }

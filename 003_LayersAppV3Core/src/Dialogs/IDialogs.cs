@@ -7,9 +7,9 @@ namespace LayersAppV3.Core.Dialogs
     public interface IDialogs
     {
         /// <summary>
-        /// Returns true when the ok button is chosen; cancel is optional.
+        /// Returns true when the accept button is chosen; cancel is optional.
         /// </summary>
-        Task<bool> ShowDialog(string title, string message, string cancel = null, string ok = "OK");
+        Task<bool> ShowDialog(string title, string message, string cancel = null, string accept = "OK");
 
         Task<string> ShowActionSheet(string title,
             string cancel, string destruction, params string[] buttons);

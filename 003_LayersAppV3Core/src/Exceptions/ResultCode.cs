@@ -12,6 +12,7 @@ namespace LayersAppV3.Core.Exceptions
         NoInternet,
         Unauthorized,
         ValuesMissing,
-        Failed
+        Failed,
+        Unknown
     }
 }

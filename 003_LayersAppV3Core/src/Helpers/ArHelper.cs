@@ -32,7 +32,7 @@ namespace LayersAppV3.Core.Helpers
             }
         }
 
-        public static bool IsArLayer(Layer layer)
+        public static bool IsArLayer(this Layer layer)
         {
             // Needs both the IsArGame flag and at least one AR game POI. A null Pois list counts
             // as not AR, but a null layer throws.

@@ -13,7 +13,7 @@ namespace LayersAppV3.Core.Helpers
         /// a grid of 2 rows by 4 columns (Row 0–1, Column 0–3), so every Row/Column pair must stay
         /// unique or tiles overlap.
         /// </summary>
-        public static List<CategoryBindable> GetCategoryList(ITranslator translator)
+        public static List<CategoryBindable> GetCategoryList(ITranslator translator = null)
         {
             var list = new List<CategoryBindable>
             {

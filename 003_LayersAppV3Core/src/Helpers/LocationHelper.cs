@@ -27,7 +27,7 @@ namespace LayersAppV3.Core.Helpers
 
         #endregion
 
-        public static double GetDistance(Plugin.Geolocator.Abstractions.Position userPosition, LayersDTO.Position poi)
+        public static double GetDistance(this Plugin.Geolocator.Abstractions.Position userPosition, LayersDTO.Position poi)
         {
             // Result is in kilometers; the multiply and divide by 1000 cancel.
             var meters = GeolocatorUtils.CalculateDistance(userPosition.Latitude, userPosition.Longitude, poi.Latitude, poi.Longitude, GeolocatorUtils.DistanceUnits.Kilometers) * 1000;

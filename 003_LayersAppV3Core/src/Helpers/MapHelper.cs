@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using LayersAppV3.Core.Bindables;
 using LayersAppV3.Core.Controls;
-using DistanceCalculation;
 using LayersAppV3.Core.Mvvm.Interfaces;
 using Newtonsoft.Json;
 using SelneNor.Core.Mvvm.Interfaces;
@@ -27,6 +26,7 @@ using LayersAppV3.Core.Models;
 using LayersAppV3.Core.Settings;
 using LayersAppV3.Core.Theme;
 using Position = Xamarin.Forms.GoogleMaps.Position;
+using PersonalRoute = LayersDTO.PersonalRoute;
 
 namespace LayersAppV3.Core.Helpers
 {
@@ -110,8 +110,8 @@ namespace LayersAppV3.Core.Helpers
             if (distance < 1) // used with game
             {
                 // get max distance to farthest point
-                distance = GeoCodeCalc.CalcDistance(upperLat, leftLon, buttomLat, rightLon,
-                    GeoCodeCalcMeasurement.Kilometers);
+                distance = LocationHelper.CalcDistance(upperLat, leftLon, buttomLat, rightLon,
+                    LocationHelper.GeoCodeCalcMeasurement.Kilometers);
 
                 // don't go lower then 0.2 radius. 
                 if (distance < .2)

@@ -5,17 +5,17 @@ namespace LayersAppV3.Core.Helpers
 {
     public static class ParseExtensions
     {
-        public static bool TryParseDiscountCode(string possibleId, out Guid guid)
+        public static bool TryParseDiscountCode(this string possibleId, out Guid guid)
         {
             return TryParseGuid(possibleId, "/discount/", out guid);
         }
 
-        public static bool TryParseLayerId(string possibleId, out Guid guid)
+        public static bool TryParseLayerId(this string possibleId, out Guid guid)
         {
             return TryParseGuid(possibleId, "/layer/", out guid);
         }
 
-        public static bool TryParseAccountCode(string possibleId, out Guid guid)
+        public static bool TryParseAccountCode(this string possibleId, out Guid guid)
         {
             return TryParseGuid(possibleId, "/account/", out guid);
         }
@@ -37,7 +37,7 @@ namespace LayersAppV3.Core.Helpers
         /// Unlike the Guid parsers, any last segment is accepted, including an empty one, so true
         /// does not promise a usable code.
         /// </summary>
-        public static bool TryParseGameCode(string text, out string gameCode)
+        public static bool TryParseGameCode(this string text, out string gameCode)
         {
             gameCode = null;
             if (!text.ToLower().Contains("/game/"))

@@ -16,7 +16,7 @@ namespace LayersAppV3.Core.Helpers
         /// Returns null if permission is refused or the user cancels. Otherwise the caller owns the
         /// returned stream and must dispose it.
         /// </summary>
-        public static async Task<Stream> TakePhoto(IDialogs dialogs, ITranslator translator, PhotoSize photoSize, int compressionQuality)
+        public static async Task<Stream> TakePhoto(IDialogs dialogs, ITranslator translator, PhotoSize photoSize = PhotoSize.Medium, int compressionQuality = 100)
         {
             if (Device.RuntimePlatform != "iOS") // because on iOS it's not needed anymore
             {
@@ -44,7 +44,7 @@ namespace LayersAppV3.Core.Helpers
             return stream;
         }
 
-        public static async Task<Stream> ChoosePhoto(IDialogs _dialogs, ITranslator _translator, PhotoSize photoSize, int compressionQuality)
+        public static async Task<Stream> ChoosePhoto(IDialogs _dialogs, ITranslator _translator, PhotoSize photoSize = PhotoSize.Medium, int compressionQuality = 100)
         {
             if (Device.RuntimePlatform != "iOS") // because on iOS it's not needed anymore
             {

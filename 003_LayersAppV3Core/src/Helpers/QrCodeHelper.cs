@@ -148,7 +148,7 @@ namespace LayersAppV3.Core.Helpers
                                 }
                                 else if(url.ToLower().Contains("share/layer"))
                                 {
-                                    layer = await layersLogic.DownloadLayer(id, forShare: true);
+                                    layer = await layersLogic.DownloadLayer(id);
                                     DependencyService.Get<IHapticFeedBack>().VibrateSelection();
                                     if (!CoreInit.LayersViewModelInstance.SearchListControl.Layers.Any(c => c.Id == layer.Id))
                                         CoreInit.LayersViewModelInstance.SearchListControl.Layers.Insert(0, layer);

@@ -12,7 +12,7 @@ using LayersAppV3.Core.Service;
 using LayersAppV3.Core.Settings;
 using LayersAppV3.Core.Theme;
 using LayersAppV3.Core.Utilities;
-using LayersAppV3.Core.Utilities.BaseAppConfiguratuion;
+using static LayersAppV3.Core.Utilities.BaseAppConfiguratuion;
 using LayersAppV3.Core.Utilities.Interfaces;
 using LayersAppV3.Core.ViewModels;
 using LayersAppV3.Core.ViewModels.AugmentedReality;
@@ -109,6 +109,8 @@ namespace LayersAppV3.Core.Init
             // runs during app start.
             LocalDataContext dataContext = new LocalDataContext(new BaseAppConfiguration());
             Container.RegisterInstance<ILocalDataContext>(dataContext);
+            // LayerDownloadModel takes the concrete type, and gets the same shared instance.
+            Container.RegisterInstance(dataContext);
             
             #endregion
             

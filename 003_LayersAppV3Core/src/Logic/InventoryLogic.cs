@@ -1,7 +1,6 @@
 using LayersAppV3.Core.DataAccess;
 using LayersAppV3.Core.DataAccess.Entities;
 using LayersAppV3.Core.Exceptions;
-using LayersAppV3.Core.Factories;
 using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Helpers.Mappers;
 using LayersAppV3.Core.Localization;

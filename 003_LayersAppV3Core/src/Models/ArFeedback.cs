@@ -9,5 +9,6 @@ namespace LayersAppV3.Core.Models
         Scanning,
         TapObject,
         SoundOn,
+        None = Hide,
     }
 }

@@ -1,5 +1,6 @@
 using LayersDTO;
 using LayersDTO.PersonalRoute;
+using Route = LayersDTO.PersonalRoute.Route;
 using LayersDTO.Templating;
 using Refit;
 using System;

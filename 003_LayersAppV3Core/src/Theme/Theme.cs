@@ -6,6 +6,7 @@ namespace LayersAppV3.Core.Theme
     public enum Theme
     {
         Light,
-        Dark
+        Dark,
+        DarkTheme = Dark
     }
 }

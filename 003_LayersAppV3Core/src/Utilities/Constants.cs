@@ -1,5 +1,4 @@
 using LayersAppV3.Core.Bindables;
-using LayersAppV3.Core.Extensions;
 using LayersDTO;
 
 namespace LayersAppV3.Core.Utilities

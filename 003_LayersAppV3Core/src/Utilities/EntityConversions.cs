@@ -19,7 +19,7 @@ namespace LayersAppV3.Core.Utilities
         /// Records and OfflineArUrls are flattened to JSON strings. A null OfflineArUrls stays null
         /// rather than becoming the text "null", and a null SceneId stays null.
         /// </summary>
-        public static TemplateEntity TemplateToEntity(BaseTemplate template)
+        public static TemplateEntity TemplateToEntity(this BaseTemplate template)
         {
             return new TemplateEntity
             {
@@ -37,7 +37,7 @@ namespace LayersAppV3.Core.Utilities
         /// Position is flattened into Latitude and Longitude, so poi.Position must not be null.
         /// Templates are not copied; they go through TemplateToEntity.
         /// </summary>
-        public static PoiEntity PoiToEntity(Poi poi)
+        public static PoiEntity PoiToEntity(this Poi poi)
         {
             return new PoiEntity
             {
@@ -64,7 +64,7 @@ namespace LayersAppV3.Core.Utilities
         /// Pois and PoiCount are not stored here; EntityToLayer sets them from the pois passed in.
         /// Updated is stored as UpdateTimeStamp.
         /// </summary>
-        public static LayerEntity LayerToEntity(Layer layer)
+        public static LayerEntity LayerToEntity(this Layer layer)
         {
             return new LayerEntity
             {
@@ -93,7 +93,7 @@ namespace LayersAppV3.Core.Utilities
         /// Templates stays null when none are passed. An empty StartingSceneId reads back as null,
         /// and any other text that is not a Guid throws FormatException.
         /// </summary>
-        public static Poi EntityToPoi(PoiEntity poi, IEnumerable<BaseTemplate> templates = default)
+        public static Poi EntityToPoi(this PoiEntity poi, IEnumerable<BaseTemplate> templates = default)
         {
             return new Poi
             {
@@ -125,7 +125,7 @@ namespace LayersAppV3.Core.Utilities
         /// Records may be null. OfflineArUrls is read back as ArObjectUrl, so it must have been
         /// stored in that shape.
         /// </summary>
-        public static BaseTemplate EntityToTemplate(TemplateEntity template)
+        public static BaseTemplate EntityToTemplate(this TemplateEntity template)
         {
             return new BaseTemplate
             {
@@ -144,7 +144,7 @@ namespace LayersAppV3.Core.Utilities
         /// PoiCount is 0 when no pois are given. Count() enumerates the sequence once here, and the
         /// same sequence is kept as Pois.
         /// </summary>
-        public static Layer EntityToLayer(LayerEntity layer, IEnumerable<Poi> pois = default)
+        public static Layer EntityToLayer(this LayerEntity layer, IEnumerable<Poi> pois = default)
         {
             return new Layer
             {

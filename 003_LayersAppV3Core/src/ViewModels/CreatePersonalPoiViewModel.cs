@@ -1,7 +1,6 @@
 using LayersAppV3.Core.Bindables;
 using LayersAppV3.Core.Dialogs;
 using LayersAppV3.Core.Exceptions;
-using LayersAppV3.Core.Extensions;
 using LayersAppV3.Core.Helpers;
 using Microsoft.AppCenter.Crashes;
 using LayersAppV3.Core.Init;
@@ -10,7 +9,6 @@ using LayersAppV3.Core.Logic;
 using LayersAppV3.Core.Models;
 using LayersAppV3.Core.Mvvm;
 using LayersAppV3.Core.Mvvm.Interfaces;
-using LayersAppV3.Core.Navigation;
 using Microsoft.AppCenter.Analytics;
 using System;
 using System.Collections.Generic;

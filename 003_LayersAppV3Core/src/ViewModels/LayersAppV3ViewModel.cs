@@ -1,4 +1,3 @@
-using Essential.Interfaces.MapsNaviHelpers.Essential.Interfaces;
 using LayersAppV3.Core.Bindables;
 using LayersAppV3.Core.DataAccess;
 using LayersAppV3.Core.Dialogs;

@@ -9,7 +9,6 @@ using LayersAppV3.Core.DataAccess;
 using LayersAppV3.Core.DataAccess.Entities;
 using LayersAppV3.Core.Dialogs;
 using LayersAppV3.Core.Exceptions;
-using LayersAppV3.Core.Extensions;
 using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Localization;
@@ -38,10 +37,10 @@ using Xamarin.Essentials;
 using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps.Bindings;
+using Unity;
 using PersonalRoute = LayersDTO.PersonalRoute;
 using Position = LayersDTO.Position;
 using Route = LayersDTO.PersonalRoute.Route;
-using Point = LayersDTO.Point;
 
 
 // ReSharper disable AsyncVoidLambda

@@ -7,7 +7,6 @@ using LayersAppV3.Core.Logic;
 using LayersAppV3.Core.Models;
 using LayersAppV3.Core.Mvvm.Interfaces;
 using LayersAppV3.Core.Mvvm;
-using LayersAppV3.Core.Navigation;
 using LayersAppV3.Core.ViewModels;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

@@ -7,7 +7,6 @@ using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Logic;
 using LayersAppV3.Core.Mvvm;
 using LayersAppV3.Core.Mvvm.Interfaces;
-using LayersAppV3.Core.Repositories;
 using LayersAppV3.Core.Settings;
 using LayersAppV3.Core.ViewModels.MapSubModels;
 using Microsoft.AppCenter.Crashes;

@@ -1,13 +1,10 @@
-using Essential.LocationServices;
 using LayersAppV3.Core.Bindables;
-using LayersAppV3.Core.Constants;
 using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Mvvm;
 using LayersAppV3.Core.Mvvm.Interfaces;
 using LayersAppV3.Core.Settings;
 using LayersAppV3.Core.Theme;
-using LayersAppV3.Core.Views.Base;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using System.Collections.Generic;
@@ -17,6 +14,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
+using Xamarin.Forms.GoogleMaps.Bindings;
 
 namespace LayersAppV3.Core.ViewModels
 {

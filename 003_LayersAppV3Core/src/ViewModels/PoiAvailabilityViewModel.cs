@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Unity;
 
 namespace LayersAppV3.Core.ViewModels
 {

@@ -1,4 +1,3 @@
-using Essential.Interfaces;
 using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Logic;
@@ -7,10 +6,8 @@ using LayersAppV3.Core.Models;
 using LayersAppV3.Core.Mvvm;
 using LayersAppV3.Core.Mvvm.Interfaces;
 using LayersAppV3.Core.Resources;
-using LayersAppV3.Core.Services.AppCenter;
+using AppTranslations = LayersAppV3.Core.Resources.Resources;
 using LayersAppV3.Core.Settings;
-using LayersAppV3.Resources.Styles;
-using LayersDTO.Dtos;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

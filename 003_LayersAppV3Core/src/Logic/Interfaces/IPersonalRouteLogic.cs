@@ -1,5 +1,6 @@
 using LayersDTO;
 using LayersDTO.PersonalRoute;
+using Route = LayersDTO.PersonalRoute.Route;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

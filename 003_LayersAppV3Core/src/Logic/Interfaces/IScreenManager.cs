@@ -15,5 +15,7 @@ namespace LayersAppV3.Core.Logic.Interfaces
     {
         FullSensor,
         Portait,
+        Portrait = Portait,
+        SensorLandscape,
     }
 }

@@ -13,6 +13,6 @@ namespace LayersAppV3.Core.Mvvm.Interfaces
 
     public interface IAsyncDelegateCommand : IDelegateCommand
     {
-        Task ExecuteAsync(object parameter);
+        Task ExecuteAsync(object parameter = null);
     }
 }

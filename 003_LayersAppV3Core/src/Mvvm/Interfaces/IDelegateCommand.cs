@@ -8,5 +8,7 @@ namespace LayersAppV3.Core.Mvvm.Interfaces
         /// Raises CanExecuteChanged so that bound controls query CanExecute again.
         /// </summary>
         void RaiseCanExecuteChanged();
+
+        new void Execute(object parameter = null);
     }
 }

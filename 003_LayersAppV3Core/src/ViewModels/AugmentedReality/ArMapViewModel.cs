@@ -34,6 +34,7 @@ using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.GoogleMaps.Bindings;
 using Xamarin.Forms.GoogleMaps.Extensions;
 using Xamarin.Forms.Internals;
+using Unity;
 using Position = Xamarin.Forms.GoogleMaps.Position;
 using GeolocatorPosition = Plugin.Geolocator.Abstractions.Position;
 using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;

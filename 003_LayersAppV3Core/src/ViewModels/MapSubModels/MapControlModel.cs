@@ -21,7 +21,6 @@ using LayersAppV3.Core.Service;
 using LayersAppV3.Core.Settings;
 using LayersAppV3.Core.Theme;
 using LayersAppV3.Core.ViewModels.AugmentedReality;
-using LayersAppV3.Core.ViewModels.Auth;
 using LayersAppV3.Core.ViewModels.PersonalRoutes;
 using LayersAppV3.Core.ViewModels.Templates;
 using LayersDTO;
@@ -39,6 +38,8 @@ using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.GoogleMaps.Bindings;
 using Xamarin.Forms.Internals;
 using Position = Xamarin.Forms.GoogleMaps.Position;
+using Location = Xamarin.Essentials.Location;
+using Route = LayersDTO.PersonalRoute.Route;
 using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 
 namespace LayersAppV3.Core.ViewModels.MapSubModels

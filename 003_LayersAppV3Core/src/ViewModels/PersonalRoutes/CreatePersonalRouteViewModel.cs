@@ -25,6 +25,9 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.GoogleMaps.Bindings;
+using Unity;
+using Position = Xamarin.Forms.GoogleMaps.Position;
+using Route = LayersDTO.PersonalRoute.Route;
 
 namespace LayersAppV3.Core.ViewModels.PersonalRoutes
 {

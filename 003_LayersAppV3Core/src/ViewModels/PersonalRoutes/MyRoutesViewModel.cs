@@ -13,6 +13,7 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using SelneNor.Core.Auth;
 using Xamarin.Forms;
+using Unity;
 
 namespace LayersAppV3.Core.ViewModels.PersonalRoutes
 {

@@ -17,6 +17,8 @@ using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.GoogleMaps.Bindings;
+using Position = Xamarin.Forms.GoogleMaps.Position;
+using Route = LayersDTO.PersonalRoute.Route;
 
 namespace LayersAppV3.Core.ViewModels.PersonalRoutes
 {

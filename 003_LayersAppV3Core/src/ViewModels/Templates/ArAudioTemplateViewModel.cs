@@ -1,6 +1,4 @@
-using LayersDTO.Dtos.Scene;
 using Xamarin.Forms;
-using LayersAppV3.Core.Data;
 using System.Web;
 using LayersDTO.Templating;
 

@@ -1,4 +1,3 @@
-using LayersDTO.Dtos.Scene;
 using System;
 using LayersDTO.Templating;
 

@@ -1,7 +1,6 @@
 using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Models;
-using LayersAppV3.Core.ViewModels.CardPopup;
 using LayersDTO.Templating;
 using MediaManager;
 using MediaManager.Media;

@@ -1,6 +1,4 @@
-using LayersAppV3.Core.Analytics;
 using LayersAppV3.Core.DataAccess;
-using LayersAppV3.Core.Extensions;
 using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Logic;

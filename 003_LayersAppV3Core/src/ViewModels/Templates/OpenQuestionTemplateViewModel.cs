@@ -1,10 +1,10 @@
 using LayersAppV3.Core.DataAccess;
 using LayersAppV3.Core.DataAccess.Entities;
-using LayersAppV3.Core.Extensions;
 using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Logic;
 using LayersAppV3.Core.Models;
+using LayersAppV3.Core.Mvvm;
 using LayersAppV3.Core.Mvvm.Interfaces;
 using LayersAppV3.Core.Settings;
 using LayersDTO;

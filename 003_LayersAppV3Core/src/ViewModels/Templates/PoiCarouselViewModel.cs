@@ -11,8 +11,8 @@ using LayersDTO;
 using LayersAppV3.Core.Dialogs;
 using LayersAppV3.Core.Mvvm.Interfaces;
 using LayersAppV3.Core.Localization;
-using LayersAppV3.Core.Configuration;
 using Microsoft.AppCenter.Analytics;
+using Unity;
 
 namespace LayersAppV3.Core.ViewModels.Templates
 {

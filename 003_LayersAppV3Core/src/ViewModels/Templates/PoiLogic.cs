@@ -4,7 +4,6 @@ using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Logic;
 using LayersAppV3.Core.Models;
 using LayersDTO;
-using LayersDTO.Integration.PerfectCorp.YCNail;
 using LayersDTO.Templating;
 
 namespace LayersAppV3.Core.ViewModels.Templates

@@ -6,7 +6,6 @@ using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Logic;
 using LayersAppV3.Core.Logic.Interfaces;
 using LayersAppV3.Core.Models;
-using LayersAppV3.Core.Services;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 using Xamarin.Forms;

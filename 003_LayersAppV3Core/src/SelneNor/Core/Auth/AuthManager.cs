@@ -86,7 +86,7 @@ namespace SelneNor.Core.Auth
         /// Preferences are written before SecureStorage; a SecureStorage failure is only logged,
         /// leaving the two stores possibly out of sync.
         /// </summary>
-        public async Task StoreCredentials(string email, string token, string password, string userId, string userName)
+        public async Task StoreCredentials(string email, string token, string password, string userId, string userName = null)
         {
             Preferences.Set("Email", email);
             Preferences.Set("Token", token);
