@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Unity;
 using Xamarin.Forms;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

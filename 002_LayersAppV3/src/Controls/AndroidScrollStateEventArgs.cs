@@ -1,4 +1,3 @@
-using LayersAppV3.View.Cells;
 using Xamarin.Forms;
 
 namespace LayersAppV3.Controls

@@ -5,6 +5,7 @@ using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Models;
 using LayersAppV3.Core.Utilities;
 using Xamarin.Essentials;
+using Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,6 +2,7 @@ using System;
 using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Models;
+using Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

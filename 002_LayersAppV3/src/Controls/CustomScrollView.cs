@@ -14,7 +14,7 @@ namespace LayersAppV3.Controls
         public static readonly BindableProperty BouncesProperty = BindableProperty.Create(
             propertyName: "Bounces",
             returnType: typeof(bool),
-            declaringType: typeof(SearchControl),
+            declaringType: typeof(CustomScrollView),
             defaultValue: true,
             defaultBindingMode: BindingMode.OneWay);
         /// <summary>
@@ -24,7 +24,7 @@ namespace LayersAppV3.Controls
         public static readonly BindableProperty InsetAdjustmentProperty = BindableProperty.Create(
             propertyName: "InsetAdjustment",
             returnType: typeof(ScrollViewInsetAdjustment),
-            declaringType: typeof(SearchControl),
+            declaringType: typeof(CustomScrollView),
             defaultValue: ScrollViewInsetAdjustment.Never,
             defaultBindingMode: BindingMode.OneWay);
         #endregion

@@ -8,7 +8,7 @@ namespace LayersAppV3.Controls
     public partial class LayerDetailFrame : Xamarin.Forms.PancakeView.PancakeView
     {
         public static readonly BindableProperty LocationsProperty =
-            BindableProperty.Create("Locations", typeof(int), typeof(AccountSettingsRow), 0, BindingMode.OneTime, propertyChanged: OnLocationsChanged);
+            BindableProperty.Create("Locations", typeof(int), typeof(LayerDetailFrame), 0, BindingMode.OneTime, propertyChanged: OnLocationsChanged);
 
         public int Locations
         {
@@ -28,7 +28,7 @@ namespace LayersAppV3.Controls
         }
 
         public static readonly BindableProperty DistanceProperty =
-            BindableProperty.Create("Distance", typeof(int), typeof(AccountSettingsRow), 0, BindingMode.OneTime, propertyChanged: OnDistanceChanged);
+            BindableProperty.Create("Distance", typeof(int), typeof(LayerDetailFrame), 0, BindingMode.OneTime, propertyChanged: OnDistanceChanged);
 
         public int Distance
         {
@@ -58,7 +58,7 @@ namespace LayersAppV3.Controls
         }
 
         public static readonly BindableProperty DurationProperty =
-            BindableProperty.Create("Duration", typeof(long), typeof(AccountSettingsRow), 0L, BindingMode.OneTime, propertyChanged: OnDurationChanged);
+            BindableProperty.Create("Duration", typeof(long), typeof(LayerDetailFrame), 0L, BindingMode.OneTime, propertyChanged: OnDurationChanged);
 
         public long Duration
         {

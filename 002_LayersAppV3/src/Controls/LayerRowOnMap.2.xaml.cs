@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LayersAppV3.Controls
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class LayerRowOnMap : Grid
 	{
       /// <summary>

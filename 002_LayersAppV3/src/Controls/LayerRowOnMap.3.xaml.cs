@@ -19,7 +19,7 @@ namespace LayersAppV3.Controls
                 typeof(ICommand),
                 typeof(LayerRowOnMap),
                 null,
-                mode: BindingMode.TwoWay,
+                defaultBindingMode: BindingMode.TwoWay,
                 propertyChanged: OpenLayerDetailCommandChanged);
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace LayersAppV3.Controls
                 typeof(ICommand),
                 typeof(LayerRowOnMap),
                 null,
-                mode: BindingMode.TwoWay,
+                defaultBindingMode: BindingMode.TwoWay,
                 propertyChanged: OnOpenLayerCommandChanged);
         #endregion
     }

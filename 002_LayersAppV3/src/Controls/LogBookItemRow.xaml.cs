@@ -1,4 +1,3 @@
-using LayersAppV3.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using LayersAppV3.ViewModels.Map;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -9,11 +8,8 @@ using Xamarin.Essentials;
 
 namespace LayersAppV3.Controls
 {
-    [XamlFilePath("Controls/MapLoadControl.xaml")]
-    public class MapLoadControl : Grid
+    public partial class MapLoadControl : Grid
     {
-        private Lottie.Forms.AnimationView mapReady;
-
         /// <summary>
         /// Defaults to false, and the callback fires only on a real change, so fading needs Loading
         /// to go true then false.
@@ -67,15 +63,6 @@ namespace LayersAppV3.Controls
         public MapLoadControl()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// mapReady is null if the XAML names no such element.
-        /// </summary>
-        private void InitializeComponent()
-        {
-            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(MapLoadControl));
-            mapReady = this.FindByName<Lottie.Forms.AnimationView>("mapReady");
         }
     }
 }

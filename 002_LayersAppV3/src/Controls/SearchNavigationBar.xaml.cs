@@ -1,5 +1,4 @@
 using System;
-using LayersAppV3.Core.Components.Pages.Main;
 using LayersAppV3.Util;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
@@ -7,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LayersAppV3.Controls
 {
-    [XamlFilePath("Controls/SearchNavigationBar.xaml")]
     public partial class SearchNavigationBar : StackLayout
     {
         /// <summary>
@@ -174,10 +172,10 @@ namespace LayersAppV3.Controls
         }
 
         public static readonly BindableProperty SizeProperty =
-            BindableProperty.Create(nameof(Size), typeof(int), typeof(SkiaPoi), defaultBindingMode: BindingMode.TwoWay);
+            BindableProperty.Create(nameof(Size), typeof(int), typeof(SkiaArrow), defaultBindingMode: BindingMode.TwoWay);
 
         public static readonly BindableProperty ArrowColorProperty = BindableProperty.Create(nameof(ArrowColor), typeof(Color),
-            typeof(SkiaPoi), default(Color), defaultBindingMode: BindingMode.TwoWay);
+            typeof(SkiaArrow), default(Color), defaultBindingMode: BindingMode.TwoWay);
 
         public int Size
         {

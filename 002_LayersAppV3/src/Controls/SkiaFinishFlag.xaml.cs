@@ -17,14 +17,14 @@ namespace LayersAppV3.Controls
         }
 
         public static readonly BindableProperty SizeProperty =
-            BindableProperty.Create(nameof(Size), typeof(int), typeof(SkiaPoi), defaultBindingMode: BindingMode.TwoWay);
+            BindableProperty.Create(nameof(Size), typeof(int), typeof(SkiaFinishFlag), defaultBindingMode: BindingMode.TwoWay);
 
         public static readonly BindableProperty FlagColorProperty =
-            BindableProperty.Create(nameof(FlagColor), typeof(Color), typeof(SkiaPoi), default(Color),
+            BindableProperty.Create(nameof(FlagColor), typeof(Color), typeof(SkiaFinishFlag), default(Color),
                 defaultBindingMode: BindingMode.TwoWay);
 
         public static readonly BindableProperty FlagPrintColorProperty =
-            BindableProperty.Create(nameof(FlagPrintColor), typeof(Color), typeof(SkiaPoi), default(Color),
+            BindableProperty.Create(nameof(FlagPrintColor), typeof(Color), typeof(SkiaFinishFlag), default(Color),
                 defaultBindingMode: BindingMode.TwoWay);
 
         public int Size

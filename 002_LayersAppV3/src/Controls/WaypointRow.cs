@@ -17,10 +17,9 @@ namespace LayersAppV3.Controls
         public WaypointRow()
         {
             InitializeComponent();
-            // Binding to itself means RouteNodePoi, DistanceString and the button's
-            // CommandParameter all resolve against this row, so the delete command receives the
-            // row, not a RouteNodePoiBindable.
-            BindingContext = this;
+            // The row's BindingContext is its waypoint (a RouteNodePoiBindable), so
+            // RouteNodePoi, DistanceString and the button's CommandParameter resolve against it
+            // and the delete command receives that waypoint.
         }
 
         public IAsyncDelegateCommand<RouteNodePoiBindable> DeleteCommand
@@ -35,8 +34,8 @@ namespace LayersAppV3.Controls
             {
                 var c = (WaypointRow)bindable;
                 var command = (IAsyncDelegateCommand<RouteNodePoiBindable>)newValue;
-                // The command is pushed onto the button here because the button's context is this
-                // row, which does not expose the page's command.
+                // The command is pushed onto the button here because the button's context is the
+                // waypoint, which does not carry the page's command.
                 c.deleteButton.Command = command;
             }
             catch (Exception e)

@@ -1,6 +1,5 @@
 using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Mvvm.Interfaces;
-using LayersAppV3.Core.Services.Interface;
 using LayersAppV3.Core.ViewModels;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

@@ -2,7 +2,6 @@ using System;
 using LayersAppV3.Controls.Popups;
 using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Localization;
-using LayersAppV3.Core.Services;
 using LayersAppV3.Core.ViewModels;
 using Microsoft.AppCenter;
 using Xamarin.Forms;
@@ -15,7 +14,6 @@ using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Logic;
 using LayersAppV3.Core.ViewModels.PersonalRoutes;
 using LayersAppV3.Core.ViewModels.PersonalPoi;
-using LayersAppV3.Core.Services.Interface;
 using Xamarin.Essentials;
 
 namespace LayersAppV3.Pages

@@ -3,7 +3,6 @@ using LayersAppV3.Converters;
 using LayersAppV3.Core;
 using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.ViewModels;
-using LayersAppV3.Core.ViewModels.Bases;
 using LayersAppV3.Effects;
 using LayersAppV3.TemplateSelectors;
 using LayersAppV3.Views;
@@ -18,7 +17,6 @@ using IosPage = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace LayersAppV3.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterPage : BasePage
     {
         /// <summary>

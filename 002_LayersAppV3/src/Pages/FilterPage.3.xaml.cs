@@ -1,8 +1,6 @@
 using LayersAppV3.Controls;
 using LayersAppV3.Core.Bindables;
 using LayersAppV3.Core.ViewModels;
-using LayersAppV3.Interfaces;
-using LayersAppV3.Resx;
 using LayersAppV3.Views;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
@@ -10,13 +8,19 @@ using Xamarin.Forms.Xaml;
 
 namespace LayersAppV3.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterPage : BasePage
     {
-        public FilterPage()
-        {
-            InitializeComponent();
-        }
+        /// <summary>
+        /// The named elements that the code-built InitializeComponent registers.
+        /// </summary>
+        private FilterPage Root;
+        private Xamarin.RangeSlider.Forms.RangeSlider RouteLengthSlider;
+
+        private static object LoadTagChipView() => TagChipTemplate.CreateContent();
+
+        private static object LoadTagPlusButtonView() => TagPlusButtonTemplate.CreateContent();
+
+        private static object LoadCategoryView() => CategoryTemplate.CreateContent();
 
         /// <summary>
         /// Expression-bodied, so every access builds a new DataTemplate instead of sharing one

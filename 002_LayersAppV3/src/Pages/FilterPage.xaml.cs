@@ -1,4 +1,3 @@
-using LayersAppV3.Core.Enums;
 using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.ViewModels;
 using Xamarin.Forms;

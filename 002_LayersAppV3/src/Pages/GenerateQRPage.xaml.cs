@@ -1,5 +1,3 @@
-using LayersAppV3.Core.Utils;
-using LayersAppV3.ViewModels.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

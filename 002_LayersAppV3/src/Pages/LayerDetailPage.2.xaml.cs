@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LayersAppV3.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LayerDetailPage : BasePage
     {
         LayerDetailViewModel _viewModel;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LayersAppV3.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LayerDetailPage : BasePage
     {
         private DataTemplate CreateTemplateIconTemplate()

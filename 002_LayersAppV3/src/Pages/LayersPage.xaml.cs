@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using LayersAppV3.Core.ViewModels;
-using LayersAppV3.Enum;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;

@@ -1,11 +1,9 @@
 using System.CodeDom.Compiler;
 using LayersAppV3.Core.ViewModels;
-using LayersAppV3.Core.Services;
 using LayersAppV3.Core.Localization;
 using LayersAppV3.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LayersAppV3.Core.Environment;
 using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Bindables;
 

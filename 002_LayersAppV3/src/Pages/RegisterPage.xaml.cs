@@ -2,7 +2,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LayersAppV3.Pages
 {
-    [XamlFilePath("Pages/RegisterPage.xaml")]
     public partial class RegisterPage : BasePage
     {
         public RegisterPage()

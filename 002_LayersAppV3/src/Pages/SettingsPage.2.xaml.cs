@@ -5,7 +5,6 @@ using LayersAppV3.Core.Localization;
 
 namespace LayersAppV3.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingsPage : BasePage
     {
         /// <summary>
@@ -19,26 +18,6 @@ namespace LayersAppV3.Pages
         /// </summary>
         private Switch falseSwitchLocationAlways;
         private Switch trueSwitchLocationAlways;
-
-        #region Constructors
-        public SettingsPage()
-        {
-            InitializeComponent();
-        }
-        #endregion
-
-        #region Events
-        
-        /// <summary>
-        /// Only reachable from the display-mode card, which is hidden while "DynamicMapColor" is
-        /// on.
-        /// </summary>
-        public void DisplayModeTapped(object sender, EventArgs a) 
-        {
-            picker.Focus();
-        }
-
-        #endregion
 
         #region Layout
 

@@ -26,16 +26,16 @@ namespace LayersAppV3.TemplateSelectors
 
         public CarouselContentTemplateSelector()
         {
-            _textTemplate = new DataTemplate(typeof(TextTemplate));
-            _imageTemplate = new DataTemplate(typeof(ImageTemplate)); ;
-            _audioTemplate = new DataTemplate(typeof(AudioTemplate)); ;
-            _videoTemplate = new DataTemplate(typeof(VideoTemplate)); ;
-            _mediaTemplate = new DataTemplate(typeof(MediaTemplate)); ;
+            _textTemplate = new DataTemplate(typeof(Pages.Templates.TextTemplate));
+            _imageTemplate = new DataTemplate(typeof(Pages.Templates.ImageTemplate)); ;
+            _audioTemplate = new DataTemplate(typeof(Pages.Templates.AudioTemplate)); ;
+            _videoTemplate = new DataTemplate(typeof(Pages.Templates.VideoTemplate)); ;
+            _mediaTemplate = new DataTemplate(typeof(Pages.Templates.MediaTemplate)); ;
             _multipleChoiceTemplate = new DataTemplate(typeof(MutipleChoiceTemplate));
-            _openQuestionTemplate = new DataTemplate(typeof(OpenQuestionTemplate));
-            _imageAssignmentTemplate = new DataTemplate(typeof(ImageAssignmentTemplate));
-            _webViewTemplate = new DataTemplate(typeof(WebViewTemplate));
-            _contactTemplate = new DataTemplate(typeof(ContactTemplate));
+            _openQuestionTemplate = new DataTemplate(typeof(Pages.Templates.OpenQuestionTemplate));
+            _imageAssignmentTemplate = new DataTemplate(typeof(Pages.Templates.ImageAssignmentTemplate));
+            _webViewTemplate = new DataTemplate(typeof(Pages.Templates.WebViewTemplate));
+            _contactTemplate = new DataTemplate(typeof(Pages.Templates.ContactTemplate));
         }
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)

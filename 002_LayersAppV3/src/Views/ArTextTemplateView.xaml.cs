@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 namespace LayersAppV3.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/ArTextTemplateView.xaml")]
     public partial class ArTextTemplateView : ContentView
     {
         /// <summary>

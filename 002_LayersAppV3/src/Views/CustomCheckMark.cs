@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LayersAppV3.Views
 {
-    [XamlFilePath("Views/CustomCheckMark.xaml")]
     public partial class CustomCheckMark : ContentView
     {
         /// <summary>

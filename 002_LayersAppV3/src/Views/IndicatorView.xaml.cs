@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LayersAppV3.Views
 {
-    [XamlFilePath("Views/IndicatorView.xaml")]
     public partial class IndicatorView : ContentView {
         public IndicatorView() {
             // The named layout field is assigned here, so use it only after this call.

@@ -1,5 +1,4 @@
 using LayersAppV3.Core.Controls;
-using LayersOntologyDTO;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -182,6 +182,13 @@ public class LayerDetailViewModel : BaseViewModel
     }
 
     public IAsyncDelegateCommand ShareCommand { get; set; }
+
+    /// <summary>
+    /// A web page of the layer; the detail page opens it when one is set.
+    /// </summary>
+    public string WebpageLink { get; set; }
+
+    public Task LoadWebLink() => Launcher.OpenAsync(WebpageLink);
     public ObservableCollection<Pin> Pins { get; set; }
 
     public LayerDetailViewModel(ILayersLogic layersLogic,

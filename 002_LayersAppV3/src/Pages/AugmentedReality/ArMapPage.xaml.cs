@@ -1,5 +1,4 @@
 using LayersAppV3.Core;
-using LayersAppV3.Core.Classes.AugmentedReality;
 using LayersAppV3.Core.ViewModels.AugmentedReality;
 using System;
 using System.Linq;

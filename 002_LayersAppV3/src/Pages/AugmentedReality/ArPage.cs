@@ -1,7 +1,5 @@
 using LayersAppV3.Core.Helpers;
-using LayersAppV3.Core.Models.Media;
 using LayersAppV3.Core.Resources;
-using LayersAppV3.Core.Services.Media;
 using LayersAppV3.Core.ViewModels.AugmentedReality;
 using LayersAppV3.Views;
 using System;

@@ -1,13 +1,11 @@
 using LayersAppV3.Controls;
 using LayersAppV3.Core.ViewModels.PersonalPoi;
-using LayersAppV3.LayersConstants;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 
 namespace LayersAppV3.Pages.PersonalPoi
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CreatePersonalPoiPage : BasePage
     {
         private static DataTemplate CreateImageAddTemplate()

@@ -5,7 +5,6 @@ using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.ViewModels.PersonalPoi;
 using LayersAppV3.Views;
 using LayersAppV3.Controls;
-using LayersAppV3.Core.Managers.PersonalPoi;
 using LayersDTO;
 using LayersAppV3.Core.Bindables;
 

@@ -1,5 +1,4 @@
 using System;
-using LayersAppV3.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.Xaml;

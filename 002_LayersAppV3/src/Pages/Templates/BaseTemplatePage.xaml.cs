@@ -1,5 +1,3 @@
-using LayersAppV3.Services.IncidentPropertyHelper;
-using LayersAppV3.Services.Navigation;
 using Lottie.Forms;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

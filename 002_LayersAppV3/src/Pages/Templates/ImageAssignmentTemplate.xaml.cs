@@ -1,20 +1,15 @@
-using LayersAppV3.Core.Services;
 using LayersAppV3.Core.ViewModels.Templates;
 using Microsoft.AppCenter.Crashes;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+using Unity;
 using Xamarin.Forms;
-using LayersAppV3.Helpers;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using LayersDTO.Templating;
 using LayersAppV3.Core.Init;
-using LayersAppV3.Core.Enumerations;
 using LayersAppV3.Core;
-using LayersDTO.Design;
-using LayersAppV3.Resources;
-using LayersAppV3.Pages.CustomViewCells;
-using LayersAppV3.Resources.Styling;
 
 namespace LayersAppV3.Pages.Templates
 {

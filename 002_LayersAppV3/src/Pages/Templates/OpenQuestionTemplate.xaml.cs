@@ -4,7 +4,6 @@ using Com.OneSignal;
 using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Mvvm.Interfaces;
 using LayersAppV3.Core.ViewModels.Templates;
-using LayersAppV3.Core.ViewModels.Templates.Components;
 using LayersDTO.Templating;
 using Microsoft.AppCenter.Crashes;
 using Unity;
