@@ -22,6 +22,14 @@ namespace LayersAppV3.Pages
 
             // Lets the view model open the hidden DatePicker; its Date binds back to Time.
             _vm.OpenDatePicker = DatePicker.Focus;
+            // Lets the view model open the layers and profile tabs on what was chosen here.
+            _vm.CreateTabbedPage = argument =>
+            {
+                var tabs = new CustomTabbedPage();
+                tabs.Init();
+                tabs.SetNavigationArgument(argument);
+                return tabs;
+            };
         }
 
         protected override void OnAppearing()
