@@ -323,11 +323,7 @@ namespace LayersAppV3
                     throw new LogicException("invalid id", null, null, ResultCode.Unknown);
                 newPage.SetNavigationArgument(new QrLayerIdArgument(layerId));
                 TrySetIsBusy(false);
-                await MainThread.InvokeOnMainThreadAsync(async () =>
-                {
-                    MainPage = newPage;
-                    await page.Navigation.PushModalAsync(newPage);
-                });
+                await MainThread.InvokeOnMainThreadAsync<Page>(() => MainPage = newPage);
             }
             else if (url.ToLower().Contains("/share/discount/"))
             {
@@ -335,9 +331,10 @@ namespace LayersAppV3
                 // The callback closes the modal on the main thread when the discount page asks to
                 // go back.
                 Page newPage = helper.GetDiscountLinkPage(id, async () =>
-                    await MainThread.InvokeOnMainThreadAsync(async () => await page.Navigation.PopModalAsync()));
+                    await MainThread.InvokeOnMainThreadAsync(async () => await MainPage.Navigation.PopModalAsync()));
                 TrySetIsBusy(false);
-                await MainThread.InvokeOnMainThreadAsync(async () => await page.Navigation.PushModalAsync(newPage));
+                // Over the page shown, which is the home page only until the tabs or a link replace it.
+                await MainThread.InvokeOnMainThreadAsync(async () => await MainPage.Navigation.PushModalAsync(newPage));
             }
             else if (url.ToLower().Contains("/share/account/"))
             {

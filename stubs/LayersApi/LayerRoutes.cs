@@ -211,7 +211,8 @@ namespace LayersApi
                 layers = layers.Where(l => l.Tags?.Any(t => m.Tags.Contains(t, StringComparer.OrdinalIgnoreCase)) ?? false);
 
             var found = layers.Select(l => (layer: l, km: ClosestKm(l, m.Where))).ToList();
-            if (m.Where != null && m.Range > 0)
+            // The filter's slider ends at 51 for "unlimited" (FilterViewModel: above 50 is no limit).
+            if (m.Where != null && m.Range > 0 && m.Range <= 50)
                 found = found.Where(x => x.km <= m.Range).ToList();
 
             found = string.Equals(m.Sort?.Trim(), "StartDate desc", StringComparison.OrdinalIgnoreCase)

@@ -9,6 +9,7 @@ using Com.OneSignal;
 using LayersAppV3.Core.Config;
 using Plugin.Geolocator;
 using Plugin.Media;
+using SkiaSharp;
 using Xamarin.Essentials;
 using ZXing.Net.Mobile.Forms;
 
@@ -49,6 +50,16 @@ namespace Phone
             {
                 var parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
                 CrossGeolocator.SetPosition(parts[0], parts[1]);
+            };
+            // The camera picture and whatever the platform draws are not on this machine: a screenshot is a blank
+            // image of the screen's size.
+            Screenshot.Capture = () =>
+            {
+                var size = Xamarin.Forms.Device.Info.PixelScreenSize;
+                using var bitmap = new SKBitmap((int)size.Width, (int)size.Height);
+                bitmap.Erase(SKColors.White);
+                using var png = bitmap.Encode(SKEncodedImageFormat.Png, 100);
+                return png.ToArray();
             };
             Screen.Commands["photo"] = path => CrossMedia.NextPhotoPath = System.IO.Path.GetFullPath(path);
             Screen.Commands["scan"] = path =>

@@ -37,8 +37,12 @@ namespace Phone
         static readonly List<object> Dialogs = new List<object>();
         static readonly ConditionalWeakTable<VisualElement, object> Watched = new ConditionalWeakTable<VisualElement, object>();
         static readonly ConditionalWeakTable<Element, Dictionary<object, Element>> ItemViews = new ConditionalWeakTable<Element, Dictionary<object, Element>>();
+        static readonly ConditionalWeakTable<ItemsView, StrongBox<ScrollToRequestEventArgs>> ScrolledTo = new ConditionalWeakTable<ItemsView, StrongBox<ScrollToRequestEventArgs>>();
         static List<Page> _shown = new List<Page>();
+        static bool _asleep;
         static VisualElement _openPicker;
+        static GoogleMap _map;
+        static readonly List<ItemsView> Lists = new List<ItemsView>();
         static StringBuilder _out;
         static int _indent;
 
@@ -94,7 +98,11 @@ namespace Phone
             HttpWatch.Start();
             Dialogs.Clear();
             Popups.Clear();
+            // The app that ran before is closed: its shown pages go away, so their view models stop listening.
+            foreach (var page in Enumerable.Reverse(_shown))
+                MainQueue.Run(page.SendDisappearing);
             _shown = new List<Page>();
+            _asleep = false;
             MainQueue.Run(() => createApp().SendStart());
             return Do(null);
         }
@@ -171,7 +179,8 @@ namespace Phone
         static bool UpdateShown()
         {
             var roots = new[] { Modals.LastOrDefault() ?? App.MainPage }.Concat(Popups).Where(p => p != null).ToList();
-            var visible = roots.SelectMany(Follow).ToList();
+            // In the background the app shows nothing.
+            var visible = _asleep ? new List<Page>() : roots.SelectMany(Follow).ToList();
             foreach (var page in visible.Concat(Modals).Append(App.MainPage).Where(p => p != null))
                 page.IsPlatformEnabled = true;
             var screen = new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
@@ -200,6 +209,8 @@ namespace Phone
         static void Print()
         {
             Targets.Clear();
+            _map = null;
+            Lists.Clear();
             _out = new StringBuilder();
             _indent = 0;
             var chain = Chain();
@@ -284,7 +295,9 @@ namespace Phone
 
         static string LabelText(Label label) => label.FormattedText != null
             ? string.Concat(label.FormattedText.Spans.Select(s => s.Text))
-            : label.Text;
+            : label.TextType == TextType.Html && label.Text != null
+                ? System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(label.Text, "(?s)<(style|head)[^>]*>.*?</\\1>", ""), "<[^>]*>", " "))
+                : label.Text;
 
         static string Source(ImageSource source) => source switch
         {
@@ -316,6 +329,8 @@ namespace Phone
                     texts.AddRange(new[] { textCell.Text, textCell.Detail });
                 else if (e is Image picture && picture.Source is FileImageSource)
                     image ??= Source(picture.Source);
+                else if (e is FFImageLoading.Forms.CachedImage cached && cached.Source is FileImageSource)
+                    image ??= Source(cached.Source);
                 if (!(e is ItemsView) && !(e is ListView))
                     foreach (var child in Children(e))
                         Collect(child);
@@ -338,7 +353,7 @@ namespace Phone
         {
             if (element == null)
                 return;
-            if (element is VisualElement visual && !visual.IsVisible)
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
             {
                 WatchHidden(element);
                 return;
@@ -371,14 +386,28 @@ namespace Phone
             }
             if (element is ItemsView items)
             {
+                Lists.Add(items);
                 Items(items);
                 return;
             }
             if (element is GoogleMap map)
             {
-                Line($"Map ({map.Pins.Count} pins, {map.Polylines.Count} lines)");
+                _map = map;
+                var camera = map.CameraPosition;
+                Line($"Map ({map.Pins.Count} pins, {map.Polylines.Count} lines)" + (map.Circles.Count > 0 ? $" {map.Circles.Count} circles" : "") +
+                     (camera != null ? $" camera ({camera.Target.Latitude:0.#####}, {camera.Target.Longitude:0.#####})" : ""));
                 foreach (var pin in map.Pins.ToList())
                     Line($"  {Number(new Target { Tap = () => map.SendPinClicked(pin) })} Pin {Quote(pin.Label)} ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})");
+                return;
+            }
+            if (element is LayersAppV3.Controls.ArView arView)
+            {
+                // The camera scene is drawn by the platform; here each object of the scene is a target, a tap on it as the renderer reports one.
+                var scene = arView.ArScene;
+                Line($"ArView ({scene?.ArObjects.Count ?? 0} objects)");
+                foreach (var arObject in scene?.ArObjects.ToList() ?? new List<LayersAppV3.Core.Models.ArObject>())
+                    Line($"  {Number(new Target { Tap = () => arView.SendObjectPressed(new LayersAppV3.Core.Models.TriggerTemplateAction { TemplateId = arObject.TemplateId.ToString(), CurrentSceneId = scene.Id }) })} ArObject " +
+                         Quote(System.IO.Path.GetFileName(arObject.FilePathObject ?? "")) + (arObject.PickUpItem ? " (pick up)" : ""));
                 return;
             }
             if (tap != null)
@@ -418,6 +447,9 @@ namespace Phone
                 case InputView input:
                     Line(Number(new Target { Type = t => TypeInto(input, t) }, enabled) + " " + type + " " + Quote(input.Text) +
                          (string.IsNullOrEmpty(input.Placeholder) ? "" : " (" + Clean(input.Placeholder, 60) + ")"));
+                    // The floating-label entry draws its error line under the text.
+                    if (input is Xfx.XfxEntry xfx && !string.IsNullOrEmpty(xfx.ErrorText))
+                        Line("  ! " + Quote(xfx.ErrorText));
                     return true;
                 case Switch toggle:
                     Line(Number(new Target { Tap = () => toggle.IsToggled = !toggle.IsToggled }, enabled) + " " + type + (toggle.IsToggled ? " on" : " off"));
@@ -443,9 +475,42 @@ namespace Phone
                     return true;
                 case Image _:
                     return true;
+                case FFImageLoading.Forms.CachedImage cached when tap == null && showPlainLabels && cached.Source is UriImageSource:
+                    Line("Image " + Source(cached.Source));
+                    return true;
+                case Slider slider:
+                    Line(Number(new Target { Pick = t => slider.Value = double.Parse(t, CultureInfo.InvariantCulture) }, enabled) +
+                         FormattableString.Invariant($" Slider {slider.Value:0.##} ({slider.Minimum:0.##}-{slider.Maximum:0.##})"));
+                    return true;
+                case Xamarin.RangeSlider.Forms.RangeSlider range:
+                    // Picked as "LOW HIGH": the two thumbs dragged to those values.
+                    Line(Number(new Target { Pick = t => { var v = t.Split(' ', StringSplitOptions.RemoveEmptyEntries); range.LowerValue = float.Parse(v[0], CultureInfo.InvariantCulture); range.UpperValue = float.Parse(v[1], CultureInfo.InvariantCulture); } }, enabled) +
+                         FormattableString.Invariant($" RangeSlider {range.LowerValue:0.##}-{range.UpperValue:0.##} ({range.MinimumValue:0.##}-{range.MaximumValue:0.##})"));
+                    return true;
+                case WebView web:
+                    Line("WebView " + WebSource(web.Source));
+                    return true;
+                case MediaManager.Forms.VideoView player:
+                    // The player's own controls: a tap plays its source, or pauses and resumes it once it is the current item.
+                    var media = MediaManager.CrossMediaManager.Current;
+                    var item = media.Queue.Current;
+                    bool playing = item != null && item.MediaUri == player.Source;
+                    var controls = new Target { Tap = () => { if (media.Queue.Current?.MediaUri == player.Source) media.PlayPause(); else media.Play(player.Source); } };
+                    Line((player.ShowControls ? Number(controls, enabled) + " " : "") + "Player " + Quote(player.Source) + " " +
+                         (playing ? media.State + (item.Title != null ? " (" + Quote(item.Title) + ", " + Quote(item.AlbumImageUri) + ")" : "") : "Stopped"));
+                    return true;
             }
             return false;
         }
+
+        /// <summary>A web view's address; for a page given as HTML, the addresses of what it embeds.</summary>
+        static string WebSource(WebViewSource source) => source switch
+        {
+            UrlWebViewSource url => url.Url,
+            HtmlWebViewSource html => "html" + string.Concat(Regex.Matches(html.Html ?? "", "src=['\"]([^'\"]*)").Select(m => " " + System.Net.WebUtility.HtmlDecode(m.Groups[1].Value))),
+            null => "none",
+            _ => source.GetType().Name
+        };
 
         static void TypeInto(InputView input, string text)
         {
@@ -552,6 +617,12 @@ namespace Phone
             var selectable = items as SelectableItemsView;
             var carousel = items as CarouselView;
             var groupable = items as GroupableItemsView;
+            // The item the app last scrolled the list to is the one the screen shows in view.
+            if (!ScrolledTo.TryGetValue(items, out var scrolled))
+            {
+                ScrolledTo.Add(items, scrolled = new StrongBox<ScrollToRequestEventArgs>());
+                items.ScrollToRequested += (_, args) => scrolled.Value = args;
+            }
             Extra(items, structured?.Header, structured?.HeaderTemplate, keep);
             var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             if (source.Count == 0)
@@ -596,7 +667,9 @@ namespace Phone
                     mark = "-";
                     chosen = false;
                 }
-                Line(mark + " Item " + (view == null ? Quote(item?.ToString()) : Name(view)) + (chosen ? " *" : ""));
+                var to = scrolled.Value;
+                bool inView = to != null && (to.Mode == ScrollToMode.Position ? to.Index == index : Equals(to.Item, item));
+                Line(mark + " Item " + (view == null ? Quote(item?.ToString()) : Name(view)) + (chosen ? " *" : "") + (inView && carousel == null ? " (in view)" : ""));
                 _indent++;
                 Walk(view, true);
                 _indent--;
@@ -671,7 +744,7 @@ namespace Phone
                 Answer(rest);
                 return;
             }
-            if (Dialogs.Count > 0 && (command == "tap" || command == "type" || command == "pick" || command == "back"))
+            if (Dialogs.Count > 0 && (command == "tap" || command == "type" || command == "pick" || command == "back" || command == "map"))
             {
                 Dismiss();
                 Note("the dialog was closed; the " + command + " went no further");
@@ -706,19 +779,48 @@ namespace Phone
                     App.SendOnAppLinkRequestReceived(new Uri(rest));
                     break;
                 case "sleep":
+                    // As Android does: the pages shown disappear when the app pauses, then it sleeps when it stops;
+                    // on resume it first wakes, then its pages appear again.
+                    _asleep = true;
+                    UpdateShown();
                     App.SendSleep();
                     break;
                 case "resume":
                     App.SendResume();
+                    _asleep = false;
+                    break;
+                case "map":
+                    TapMap(rest);
+                    break;
+                case "scroll":
+                    // The lists on the screen are scrolled to their end: the renderer tells those with a threshold that it was reached.
+                    foreach (var list in Lists.Where(l => l.RemainingItemsThreshold >= 0).ToList())
+                        list.SendRemainingItemsThresholdReached();
                     break;
                 default:
                     if (Commands.TryGetValue(command, out var handler))
                         handler(rest);
                     else
-                        Note("commands: tap N, type N TEXT, pick N ITEM, back, link URL, answer TEXT, sleep, resume, quit" +
+                        Note("commands: tap N, type N TEXT, pick N ITEM, map [LAT LON], scroll, back, link URL, answer TEXT, sleep, resume, quit" +
                              string.Concat(Commands.Keys.Select(k => ", " + k)));
                     break;
             }
+        }
+
+        /// <summary>A tap on the map shown on the screen (the last one printed): at LAT LON, or at the centre of what it shows.</summary>
+        static void TapMap(string at)
+        {
+            var parts = at.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            double latitude = 0, longitude = 0;
+            if (_map == null)
+                Note("no map on the screen");
+            else if (parts.Length == 0)
+                _map.SendMapClicked(_map.VisibleRegion.Center);
+            else if (parts.Length == 2 && double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out latitude) &&
+                     double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out longitude))
+                _map.SendMapClicked(new Xamarin.Forms.GoogleMaps.Position(latitude, longitude));
+            else
+                Note("map LAT LON: the point to tap, in degrees");
         }
 
         static void Back()

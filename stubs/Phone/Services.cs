@@ -39,7 +39,16 @@ namespace Phone
             DependencyService.Register<ILocalize, Localize>();
             DependencyService.Register<ILocationManager, LocationManager>();
             DependencyService.Register<ISaveAndLoad, SaveAndLoad>();
+            DependencyService.Register<ISystemInfo, SystemInfo>();
         }
+    }
+
+    /// <summary>The phone has ARCore installed and up to date unless told otherwise (the app asks at start and on resume).</summary>
+    public class SystemInfo : ISystemInfo
+    {
+        public static ARSupport Support { get; set; } = ARSupport.Ok;
+
+        public ARSupport HasArSupport() => Support;
     }
 
     /// <summary>The phone is held upright; the orientation the app asks for is printed.</summary>
@@ -145,10 +154,20 @@ namespace Phone
         public void VibrateHeavy() => Screen.Note("vibrates: heavy (400 ms)");
     }
 
-    /// <summary>Files such as the database live in the app's data folder.</summary>
+    /// <summary>
+    /// Files such as the database live in the app's data folder; the first use of a name copies the app's bundled
+    /// asset of that name (Assets/, e.g. Places.db3) there.
+    /// </summary>
     public class FileHelper : IFileHelper
     {
-        public string GetLocalFilePath(string filename) => Path.Combine(PlatformServices.DataFolder, filename);
+        public string GetLocalFilePath(string filename)
+        {
+            var path = Path.Combine(PlatformServices.DataFolder, filename);
+            var asset = Path.Combine(AppContext.BaseDirectory, "Assets", filename);
+            if (!File.Exists(path) && File.Exists(asset))
+                File.Copy(asset, path);
+            return path;
+        }
     }
 
     public class PlatformHelper : IPlatformHelper

@@ -16,30 +16,64 @@ namespace LayersApp.Tests
     /// </summary>
     public class TestPhone
     {
+        static Microsoft.AspNetCore.Builder.WebApplication _service;
         static readonly string DataHome = Path.Combine(Path.GetTempPath(), "layersapp-tests-" + Environment.ProcessId);
 
         static TestPhone()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
+            Directory.CreateDirectory(DataHome); // the phone's data folder is under it only when it exists
             var service = new Uri(LayersApi.Server.DefaultUrl);
             if (!Answers(service))
-                LayersApi.Server.Start(LayersApi.Server.DefaultUrl);
+                _service = LayersApi.Server.Start(LayersApi.Server.DefaultUrl);
             Phone.Program.Boot(service);
         }
 
         /// <summary>The screen after the last command.</summary>
         public string Screen { get; private set; }
 
-        /// <summary>A new start of the app on a phone with nothing stored yet, at the given place.</summary>
-        public static TestPhone Start(double latitude = 52.107338, double longitude = 5.186354)
+        /// <summary>
+        /// A new start of the app on a phone with nothing stored yet, at the given place; but for
+        /// <paramref name="onboarding"/>, as if its onboarding had been seen already.
+        /// </summary>
+        public static TestPhone Start(double latitude = 52.107338, double longitude = 5.186354, bool onboarding = false)
         {
+            // The app's database connections are pooled per file for the process; a phone with nothing stored opens its
+            // new database afresh (the old connection would write to the deleted file: "attempt to write a readonly database").
+            SQLite.SQLiteAsyncConnection.ResetPool();
             if (Directory.Exists(DataHome))
                 Directory.Delete(DataHome, true);
-            Directory.CreateDirectory(DataHome);
+            Directory.CreateDirectory(Phone.PlatformServices.DataFolder);
+            if (!onboarding)
+                new LayersAppV3.Core.Settings.AppSettings().OnboardingSeen = true;
             Plugin.Geolocator.CrossGeolocator.SetPosition(latitude, longitude);
             var phone = new TestPhone();
             phone.Screen = Phone.Screen.Start(() => new LayersAppV3.App());
             return phone;
+        }
+
+        /// <summary>The app started again on the same phone, its data kept (as after the app was closed).</summary>
+        public static TestPhone Reopen()
+        {
+            var phone = new TestPhone();
+            phone.Screen = Phone.Screen.Start(() => new LayersAppV3.App());
+            return phone;
+        }
+
+        /// <summary>The web service goes down: the phone reaches nothing at its address.</summary>
+        public static void StopService()
+        {
+            var service = _service;
+            _service = null;
+            if (service != null) // off the phone's main thread, whose queue does not run while this waits
+                System.Threading.Tasks.Task.Run(async () => { await service.StopAsync(new System.Threading.CancellationTokenSource(1000).Token); await service.DisposeAsync(); }).Wait();
+        }
+
+        /// <summary>The web service starts again, from the given seed (default: its own), its earlier state gone.</summary>
+        public static void StartService(string seedPath = null)
+        {
+            StopService();
+            _service = System.Threading.Tasks.Task.Run(() => LayersApi.Server.Start(LayersApi.Server.DefaultUrl, seedPath)).Result;
         }
 
         /// <summary>
@@ -52,6 +86,13 @@ namespace LayersApp.Tests
             if (match.Success && match.Groups[2].Success)
                 command = match.Groups[1].Value + " " + Number(match.Groups[2].Value) + match.Groups[4].Value;
             return Screen = Phone.Screen.Do(command);
+        }
+
+        /// <summary>Runs what the phone's platform does (a tapped local notification ...) on its main thread and gives the screen after it.</summary>
+        public string Run(Action action)
+        {
+            Phone.MainQueue.Post(action);
+            return Screen = Phone.Screen.Do(null);
         }
 
         /// <summary>Plays several commands, one a line.</summary>
@@ -72,6 +113,27 @@ namespace LayersApp.Tests
                     return int.Parse(number.Groups[1].Value);
             }
             throw new Xunit.Sdk.XunitException($"nothing to tap shows \"{text}\" on\n{Screen}");
+        }
+
+        /// <summary>Looks at the screen again after the given time, in which the app's timers run out (a delayed scene change ...).</summary>
+        public string Look(int milliseconds = 0)
+        {
+            System.Threading.Thread.Sleep(milliseconds);
+            return Screen = Phone.Screen.Do(null);
+        }
+
+        /// <summary>The number of the first thing to tap on or below the first line that shows the text (an item whose tappable part is on the next line).</summary>
+        public int NumberAfter(string text)
+        {
+            var lines = Screen.Split('\n');
+            var start = Array.FindIndex(lines, l => l.Contains(text));
+            foreach (var line in lines.Skip(Math.Max(start, 0)))
+            {
+                var number = Regex.Match(line, @"\[(\d+)\]");
+                if (start >= 0 && number.Success)
+                    return int.Parse(number.Groups[1].Value);
+            }
+            throw new Xunit.Sdk.XunitException($"nothing to tap at or below \"{text}\" on\n{Screen}");
         }
 
         static bool Answers(Uri address)

@@ -263,12 +263,14 @@ namespace LayersAppV3.Controls
             Text = "\uF279",
             TextColor = AppResource<Color>("TextColorWhite")
          });
-         useLayerStack.Children.Add(new Label {
+         var useLayerLabel = new Label {
             FontFamily = AppResource<string>("NunitoBold"),
             FontSize = 15,
-            Text = Translate("UseLayer"),
             TextColor = AppResource<Color>("TextColorWhite")
-         });
+         };
+         // "Use {0}": the text names the row's layer.
+         useLayerLabel.SetBinding(Label.TextProperty, new Binding("Name", stringFormat: Translate("UseLayer")));
+         useLayerStack.Children.Add(useLayerLabel);
          var useLayerGrid = new Grid {
             HorizontalOptions = LayoutOptions.CenterAndExpand,
             VerticalOptions = LayoutOptions.CenterAndExpand

@@ -84,7 +84,8 @@ namespace LayersAppV3.Pages
             try
             {
                 CurrentPage = Children[1];
-                var vm = CurrentPage.BindingContext as AccountViewModel;
+                // The tab is a NavigationPage; the account page is its root.
+                var vm = ((NavigationPage)CurrentPage).RootPage.BindingContext as AccountViewModel;
                 await MainThread.InvokeOnMainThreadAsync(async () => {
                     await vm.OpenMessagesPage();
                 });

@@ -3,7 +3,8 @@ using System;
 namespace LayersAppV3.Core.Exceptions
 {
     /// <summary>
-    /// A failure the user is told about: Title and Message are the texts of the dialog.
+    /// A failure the user is told about: Title and Message are the texts of the dialog (no message
+    /// given: an empty one, not the default exception text).
     /// </summary>
     public class LogicException : Exception
     {
@@ -20,7 +21,7 @@ namespace LayersAppV3.Core.Exceptions
         }
 
         public LogicException(string title, string message, Exception innerException = null, ResultCode resultCode = ResultCode.Other)
-            : base(message, innerException)
+            : base(message ?? string.Empty, innerException)
         {
             Title = title;
             ResultCode = resultCode;

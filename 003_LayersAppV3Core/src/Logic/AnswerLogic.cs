@@ -142,10 +142,9 @@ namespace LayersAppV3.Core.Logic
             if (unsentAnswersEntitys == null || unsentAnswersEntitys.Count == 0)
                 return;
 
-            // Photo answers are told apart only by ".png" in AnswerId. ResetGame finds photo files
-            // through AnswerText and also accepts ".jpg". An entity with a null AnswerId throws
-            // here.
-            List<AnswerEntity> images = unsentAnswersEntitys.Where(c => c.AnswerId.Contains(".png")).ToList();
+            // Photo answers are told apart by ".png" in AnswerText, the saved photo's file name
+            // (their AnswerId is a fresh id). ResetGame also accepts ".jpg" there.
+            List<AnswerEntity> images = unsentAnswersEntitys.Where(c => c.AnswerText?.Contains(".png") == true).ToList();
 
             foreach (AnswerEntity image in images)
             {
@@ -154,7 +153,7 @@ namespace LayersAppV3.Core.Logic
                 // still copied into the batch sent below.
                 if (String.IsNullOrEmpty(image.Url))
                 {
-                    string url = await SendPhotoToBlobStorage(image.AnswerId, _appSettings);
+                    string url = await SendPhotoToBlobStorage(image.AnswerText, _appSettings);
                     image.Url = url;
                 }
             }

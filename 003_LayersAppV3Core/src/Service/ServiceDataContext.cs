@@ -12,9 +12,15 @@ namespace LayersAppV3.Core.Service
     /// <summary>
     /// The Refit client of the Layers web service at IConfiguration.ServiceBaseUrl. Every request
     /// asks for JSON and names the API version; the language headers are added once set.
+    /// The contexts of one app (one CoreInit container) share their HttpClient: the language headers
+    /// that the layer search sets are sent by every later call (the POI pages loaded one by one ...).
     /// </summary>
     public class ServiceDataContext : IServiceDataContext
     {
+        private static readonly object SharedLock = new object();
+        private static HttpClient _sharedClient;
+        private static IUnityContainer _sharedFor;
+
         private readonly HttpClient _httpClient;
         private readonly ISpacetimeService _service;
 
@@ -25,9 +31,17 @@ namespace LayersAppV3.Core.Service
                 ? CoreInit.Container.Resolve<IConfiguration>()
                 : AppSettingsManager.Init();
 
-            _httpClient = new HttpClient { BaseAddress = new Uri(configuration.ServiceBaseUrl) };
-            _httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            _httpClient.DefaultRequestHeaders.Add(Headers.ApiVersion, Constants.APIVERSION);
+            lock (SharedLock)
+            {
+                if (_sharedClient == null || _sharedFor != CoreInit.Container)
+                {
+                    _sharedClient = new HttpClient { BaseAddress = new Uri(configuration.ServiceBaseUrl) };
+                    _sharedClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    _sharedClient.DefaultRequestHeaders.Add(Headers.ApiVersion, Constants.APIVERSION);
+                    _sharedFor = CoreInit.Container;
+                }
+                _httpClient = _sharedClient;
+            }
 
             // The DTOs name their JSON fields with Json.NET attributes.
             _service = RestService.For<ISpacetimeService>(_httpClient, new RefitSettings(new NewtonsoftJsonContentSerializer()));

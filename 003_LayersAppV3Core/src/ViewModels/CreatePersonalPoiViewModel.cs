@@ -243,7 +243,7 @@ namespace LayersAppV3.Core.ViewModels
                     // A new empty slot is added while there are at most 4 slots. For example,
                     // filling the slot when there are 4 adds a fifth, and after that no more are
                     // added.
-                    if (Photos.Count <= 3)
+                    if (Photos.Count <= 4)
                         Photos.Add(new PhotoBindable(TakePhotoCommand, DeletePhotoCommand));
                 }
             }

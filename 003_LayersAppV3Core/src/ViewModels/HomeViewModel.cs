@@ -132,20 +132,15 @@ namespace LayersAppV3.Core.ViewModels
             await OpenLayers(SearchArgument());
         }
 
-        private async Task OpenLayers(INavigationArgument argument)
+        /// <summary>
+        /// The tabs become the main page, as the app's links make them: the code that clears the
+        /// modal stack (a notification tap, a route opened on the map) expects only the pages
+        /// opened over the tabs in it.
+        /// </summary>
+        private Task OpenLayers(INavigationArgument argument)
         {
-            if (IsBusy)
-                return;
-
-            IsBusy = true;
-            try
-            {
-                await Navigation.PushModalAsync(CreateTabbedPage(argument));
-            }
-            finally
-            {
-                IsBusy = false;
-            }
+            Application.Current.MainPage = CreateTabbedPage(argument);
+            return Task.CompletedTask;
         }
 
         private void WhenTapped()

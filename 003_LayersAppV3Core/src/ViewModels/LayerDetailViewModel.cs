@@ -465,7 +465,7 @@ public class LayerDetailViewModel : BaseViewModel
         DescriptionHTML = headStyle + "<body>" + Layer.Description + "</body>";
     }
 
-    public async Task OnAppearing()
+    public override async Task OnAppearing()
     {
         await base.OnAppearing();
 

@@ -604,6 +604,16 @@ namespace LayersAppV3.Core.ViewModels
                         await Navigation.PushAsync(page);
                         break;
                 }
+
+                // The first time, the onboarding is shown over the results; closing it searches
+                // again from the current place.
+                if (!_settings.OnboardingSeen)
+                {
+                    _settings.OnboardingSeen = true;
+                    var onboarding = await CoreInit.Container.ResolveAsync<OnboardingViewModel>();
+                    onboarding.LayerSearchList = SearchListControl;
+                    await Navigation.PushModalAsync(await ViewFactory.Instance.CreatePageAsync(onboarding));
+                }
             }
             catch (LogicException ex)
             {

@@ -208,6 +208,7 @@ namespace LayersAppV3.Core.ViewModels
                         var response = JsonConvert.DeserializeObject<ResponseMessage<Poi>>(apiException.Content);
                         var poi = response.GetResult();
                         UpdatePoiData(poi);
+                        UpdateSelectedTrafficStatus();
                         await _dialogs.ShowDialog(_translator.Get("NetworkConnectivityError"), _translator.Get("PoiUpdatedElsewhere"), null, "OK");
                     }
                     else

@@ -28,6 +28,14 @@ namespace LayersAppV3.Views.Map
         public MapView()
         {
             InitializeComponent();
+            // The POI cards are PoiFrames: the route line runs right from the first card, through the middle ones and
+            // left into the last; the first card also offers navigation to it.
+            var selector = (TemplateSelectors.PoiCarouselTemplateSelector)Resources["PoiCarouselTemplateSelector"];
+            selector.FirstTemplate = CreateNavigablePoiTemplate();
+            selector.MiddleTemplate = CreatePoiTemplate();
+            selector.LastTemplate = CreateLeftUnderlinedPoiTemplate();
+            selector.NormalTemplate = CreatePlainPoiTemplate();
+            selector.EmptyTemplate = CreateEmptyTemplate();
             TheMap.UiSettings.ZoomControlsEnabled = false;
             TheMap.UiSettings.CompassEnabled = false;
             TheMap.CameraMoving += TheMap_CameraMoving;

@@ -399,8 +399,9 @@ namespace LayersAppV3.Core.ViewModels.AugmentedReality
             });
 
             // AR POI types open the AR view and share the same QuizSettings instance, so progress
-            // made there is visible here.
-            if(poi.Type == PoiType.ArInfo || poi.Type == PoiType.ArImage)
+            // made there is visible here. Ar and ArCollectable POIs count for the progression once
+            // finished there, which only the AR view does.
+            if(poi.Type == PoiType.Ar || poi.Type == PoiType.ArCollectable || poi.Type == PoiType.ArInfo || poi.Type == PoiType.ArImage)
             {
                 var vm = (ArViewModel)CoreInit.Container.Resolve(typeof(ArViewModel));
                 vm.PoiBindable = poi;

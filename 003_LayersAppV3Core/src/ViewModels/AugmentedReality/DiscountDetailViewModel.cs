@@ -64,8 +64,9 @@ namespace LayersAppV3.Core.ViewModels.AugmentedReality
         /// </summary>
         private IEnumerable<RequirementBindable> MakeRequirements()
         {
-            // Dereferences Discount without a null check, so this only works once a discount has
-            // been loaded.
+            // No discount loaded (it could not be used): no rows.
+            if (this.Discount == null)
+                yield break;
             if (this.Discount.Coins > 0)
             {
                 yield return new RequirementBindable

@@ -114,17 +114,20 @@ namespace LayersAppV3.Core.ViewModels.PersonalPoi
             try
             {
                 var vm = CoreInit.Container.Resolve<PersonalPoiMapViewModel>();
+                var kind = _sentMessages.Contains(message) ? MessagePoiType.Sent
+                    : _newMessages.Contains(message) ? MessagePoiType.NewMessage
+                    : MessagePoiType.Read;
+                // The filter and the page (whose picker sets the filter again) come before the
+                // messages: the map then still has no pins when it appears, so its OnAppearing
+                // builds them and starts following the position.
+                vm.SelectedMessageOption = vm.MessageOptions.First(o => o.MessagePoiType == kind);
+                var page = ViewFactory.Instance.CreatePage(vm);
                 vm.UnReadMessages = _newMessages;
                 vm.ReadMessages = _readMessages;
                 vm.ComposedMessages = _sentMessages;
                 vm.RefreshCallBack = (sender, args) => GroupMessages();
 
-                var kind = _sentMessages.Contains(message) ? MessagePoiType.Sent
-                    : _newMessages.Contains(message) ? MessagePoiType.NewMessage
-                    : MessagePoiType.Read;
-                vm.SelectedMessageOption = vm.MessageOptions.First(o => o.MessagePoiType == kind);
-
-                await Navigation.PushModalAsync(ViewFactory.Instance.CreatePage(vm));
+                await Navigation.PushModalAsync(page);
             }
             catch (Exception e)
             {

@@ -105,7 +105,7 @@ namespace LayersAppV3.Core.ViewModels.Templates
         /// </summary>
         private async Task<List<ImageWithTap>> GetImages()
         {
-            var offline = await Template.Layer.IsOffline();
+            var offline = Template.Layer != null && await Template.Layer.IsOffline();
             var list = new List<ImageWithTap>();
             foreach (var record in Template.Records.Where(r => r.Field == TemplateField.Media))
             {

@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using LayersAppV3.Core.DataAccess;
+using LayersAppV3.Core.DataAccess.Entities;
+using LayersAppV3.Core.Init;
+using Newtonsoft.Json.Linq;
+using Unity;
+using Xunit;
+
+namespace LayersApp.Tests
+{
+    /// <summary>Layers kept on the phone: download and delete, background sync, use without the service (A14, A19, A20).</summary>
+    public class OfflineTests
+    {
+        const string Historic = "c1000000-0000-4000-8000-000000000001";
+
+        static string LayerFolder => Path.Combine(Phone.PlatformServices.DataFolder, "files", Historic);
+
+        static T[] Stored<T>() where T : class, new() =>
+            System.Threading.Tasks.Task.Run(() => CoreInit.Container.Resolve<ILocalDataContext>().GetAll<T>()).Result.ToArray();
+
+        /// <summary>The layers tab with "Historisch De Bilt" downloaded from its detail page, back on the list.</summary>
+        static TestPhone WithHistoricDownloaded()
+        {
+            var phone = DiscoverTests.Layers();
+            phone.Do("tap " + DiscoverTests.Row(phone, "Historisch De Bilt"));
+            phone.Do("tap 4");
+            phone.Do("answer Download Layer");
+            return phone;
+        }
+
+        [Fact]
+        public void DownloadKeepsALayerOnThePhoneAndDeleteRemovesIt()
+        {
+            var phone = WithHistoricDownloaded();
+            Assert.Single(Stored<LayerEntity>());
+            Assert.Equal(4, Stored<PoiEntity>().Length);
+            Assert.Equal(7, Stored<TemplateEntity>().Length);
+            Assert.True(File.Exists(Path.Combine(LayerFolder, "127.0.0.1_5080_media_layer-1.png")));
+            Assert.True(File.Exists(Path.Combine(LayerFolder, "127.0.0.1_5080_media_kerk-1900.png")));
+            phone.Do("tap 4");
+            phone.Do("answer Delete layer");
+            phone.Do("answer Delete");
+            Assert.Empty(Stored<LayerEntity>());
+            Assert.Empty(Stored<PoiEntity>());
+            Assert.Empty(Stored<TemplateEntity>());
+            Assert.False(Directory.Exists(LayerFolder));
+            phone.Do("tap 4");
+            Assert.Contains("Download Layer", phone.Screen);
+        }
+
+        [Fact]
+        public void SyncBringsTheServiceChangesToADownloadedLayer()
+        {
+            WithHistoricDownloaded();
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            var layer = seed["Layers"].First(l => (string)l["Id"] == Historic);
+            layer["Updated"] = DateTime.UtcNow;
+            layer["Pois"][0]["Title"] = "Dorpskerk (gerestaureerd)";
+            var edited = Path.Combine(Path.GetTempPath(), "discover-seed-" + Environment.ProcessId + ".json");
+            File.WriteAllText(edited, seed.ToString());
+            try
+            {
+                TestPhone.StartService(edited);
+                var phone = TestPhone.Reopen();
+                phone.Do("tap \"Discover\"");
+                Assert.Contains(Stored<PoiEntity>(), p => p.Title == "Dorpskerk (gerestaureerd)");
+            }
+            finally
+            {
+                TestPhone.StartService();
+            }
+        }
+
+        [Fact]
+        public void DownloadedLayerIsFoundAndOpensWithTheServiceDown()
+        {
+            var phone = WithHistoricDownloaded();
+            phone.Do("back");
+            try
+            {
+                TestPhone.StopService();
+                Thread.Sleep(1100); // the phone measures its connection at most once a second
+                Assert.Equal(Xamarin.Essentials.NetworkAccess.None, Xamarin.Essentials.Connectivity.NetworkAccess);
+                phone.Do("tap \"Games\"");
+                Assert.Equal(new[] { "Historisch De Bilt" }, DiscoverTests.Results(phone.Screen));
+                phone.Do("tap " + DiscoverTests.Row(phone, "Historisch De Bilt"));
+                Assert.Contains("Locations preview", phone.Screen);
+                phone.Do("tap \"Use on the map\"");
+                phone.Do("tap \"Open\"");
+                phone.Do("tap " + (phone.Number("Pages:") + 1));
+                var image = (LayersAppV3.Core.ViewModels.Templates.ImageTemplateViewModel)Phone.Screen.Shown.Last().BindingContext;
+                Assert.Equal(Path.Combine(LayerFolder, "127.0.0.1_5080_media_kerk-1900.png"), image.Image);
+                phone.Do("back");
+                phone.Do("link https://share.example/share/mylocation/f1000000-0000-4000-8000-000000000001");
+                Assert.Contains("No Internet", phone.Screen);
+            }
+            finally
+            {
+                TestPhone.StartService();
+            }
+        }
+    }
+}
