@@ -74,6 +74,7 @@ namespace LayersApp.Tests
         {
             StopService();
             _service = System.Threading.Tasks.Task.Run(() => LayersApi.Server.Start(LayersApi.Server.DefaultUrl, seedPath)).Result;
+            System.Threading.Thread.Sleep(1100); // the phone measures its connection at most once a second
         }
 
         /// <summary>
