@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Localization;
@@ -59,6 +60,8 @@ namespace LayersApp.Tests
         {
             TestPhone.StartService();
             var phone = TestPhone.Start();
+            int before;
+            lock (Microsoft.AppCenter.Crashes.Crashes.Errors) before = Microsoft.AppCenter.Crashes.Crashes.Errors.Count;
             var exchange = phone.Do("link https://layers.example/share/discount/" + HalfPriceEntry);
             Assert.Contains(T("NotLoggedIn"), exchange);
             phone.Do("answer ok");
@@ -71,7 +74,7 @@ namespace LayersApp.Tests
             Assert.Contains(T("DiscountRequirementsNotMet"), screen); // 402: no coins yet
             phone.Do("answer ok");
             lock (Microsoft.AppCenter.Crashes.Crashes.Errors) // the page stays, with no requirements shown
-                Assert.DoesNotContain(Microsoft.AppCenter.Crashes.Crashes.Errors, e => e.Error is NullReferenceException);
+                Assert.DoesNotContain(Microsoft.AppCenter.Crashes.Crashes.Errors.Skip(before), e => e.Error is NullReferenceException);
             phone.Do("back");
             screen = phone.Do("link https://layers.example/share/discount/" + Guid.NewGuid());
             Assert.Contains(T("DiscountDoesNotExist"), screen); // 410
