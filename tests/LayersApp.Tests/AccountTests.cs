@@ -27,11 +27,17 @@ namespace LayersApp.Tests
         internal static TestPhone LoggedIn(string email = "tester@layers.test", string password = "Layers-Test1!")
         {
             var phone = Profile();
+            LogIn(phone, email, password);
+            return phone;
+        }
+
+        /// <summary>Logs in from the logged-out profile tab.</summary>
+        internal static void LogIn(TestPhone phone, string email = "tester@layers.test", string password = "Layers-Test1!")
+        {
             phone.Do("tap \"PrimaryButton\"");
             phone.Do($"type \"(Email)\" {email}");
             phone.Do($"type \"(Password)\" {password}");
             phone.Do("tap \"PrimaryButton\"");
-            return phone;
         }
 
         /// <summary>The profile tab of a fresh app, logged in with a new account of its own (name Nieuwe Gebruiker).</summary>

@@ -13,7 +13,7 @@ namespace LayersApp.Tests
     {
         const string Key = "52.1095 5.184", Chest = "52.1085 5.188";
 
-        static string T(string key) => CoreInit.Container.Resolve<ITranslator>().Get(key);
+        internal static string T(string key) => CoreInit.Container.Resolve<ITranslator>().Get(key);
 
         /// <summary>A fresh phone (and web service) on the AR game's map, opened from the games list; signed in first if asked.</summary>
         internal static TestPhone OpenArGame(bool signIn = false)
@@ -31,10 +31,7 @@ namespace LayersApp.Tests
         internal static void SignIn(TestPhone phone)
         {
             phone.Do("tap 2");
-            phone.Do("tap \"PrimaryButton\"");
-            phone.Do("type \"(Email)\" tester@layers.test");
-            phone.Do("type \"(Password)\" Layers-Test1!");
-            phone.Do("tap \"PrimaryButton\"");
+            AccountTests.LogIn(phone);
             Assert.Contains("Tess Tester", phone.Screen);
             phone.Do("tap 1");
         }

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using LayersAppV3.Core.Init;
-using LayersAppV3.Core.Localization;
 using LayersAppV3.Core.Logic.Interfaces;
 using LayersAppV3.Core.ViewModels.AugmentedReality;
 using LayersAppV3.Core.ViewModels.Templates;
@@ -20,16 +18,6 @@ namespace LayersApp.Tests
         const string CoffeeAndCake = "90000000-0000-4000-8000-000000000001"; // 20 coins and the key
         const string HalfPriceEntry = "90000000-0000-4000-8000-000000000002"; // 30 coins
 
-        static string T(string key) => CoreInit.Container.Resolve<ITranslator>().Get(key);
-
-        /// <summary>The image of the QR code of a discount, as a shop shows it.</summary>
-        static string DiscountQr(string id)
-        {
-            var path = Path.Combine(Path.GetTempPath(), "layersapp-discount-" + id + ".png");
-            File.WriteAllBytes(path, LayersApi.Media.QrPng("https://layers.example/share/discount/" + id));
-            return path;
-        }
-
         [Fact]
         public void CoinsAndKeyAreExchangedForADiscount()
         {
@@ -40,7 +28,7 @@ namespace LayersApp.Tests
             Assert.Contains("Label \"35\"", phone.Screen);
 
             phone.Do("tap \"Exchange\"");
-            var screen = phone.Do("scan " + DiscountQr(CoffeeAndCake));
+            var screen = phone.Do("scan " + QrTests.Qr("https://layers.example/share/discount/" + CoffeeAndCake));
             Assert.Contains("== DiscountDetailPage", screen);
             Assert.Contains("Label \"20\"", screen);
             screen = phone.Do("tap \"Exchange\"");
@@ -63,21 +51,21 @@ namespace LayersApp.Tests
             int before;
             lock (Microsoft.AppCenter.Crashes.Crashes.Errors) before = Microsoft.AppCenter.Crashes.Crashes.Errors.Count;
             var exchange = phone.Do("link https://layers.example/share/discount/" + HalfPriceEntry);
-            Assert.Contains(T("NotLoggedIn"), exchange);
+            Assert.Contains(ArTests.T("NotLoggedIn"), exchange);
             phone.Do("answer ok");
             phone.Do("back");
 
             phone.Do("tap \"Games\"");
             ArTests.SignIn(phone);
             var screen = phone.Do("link https://layers.example/share/discount/" + HalfPriceEntry);
-            Assert.Contains("-- Alert \"" + T("CannotUseDiscount") + "\"", screen);
-            Assert.Contains(T("DiscountRequirementsNotMet"), screen); // 402: no coins yet
+            Assert.Contains("-- Alert \"" + ArTests.T("CannotUseDiscount") + "\"", screen);
+            Assert.Contains(ArTests.T("DiscountRequirementsNotMet"), screen); // 402: no coins yet
             phone.Do("answer ok");
             lock (Microsoft.AppCenter.Crashes.Crashes.Errors) // the page stays, with no requirements shown
                 Assert.DoesNotContain(Microsoft.AppCenter.Crashes.Crashes.Errors.Skip(before), e => e.Error is NullReferenceException);
             phone.Do("back");
             screen = phone.Do("link https://layers.example/share/discount/" + Guid.NewGuid());
-            Assert.Contains(T("DiscountDoesNotExist"), screen); // 410
+            Assert.Contains(ArTests.T("DiscountDoesNotExist"), screen); // 410
             phone.Do("answer ok");
             phone.Do("back");
 
@@ -98,7 +86,7 @@ namespace LayersApp.Tests
             typeof(DiscountExchangedViewModel).GetProperty(nameof(again.PopToRoot)).SetValue(again, (Func<Task>)(() => { popped = true; return Task.CompletedTask; }));
             phone.Run(() => _ = again.OnAppearing());
             screen = phone.Look(500);
-            Assert.Contains(T("AlreadyUsedDiscount"), screen);
+            Assert.Contains(ArTests.T("AlreadyUsedDiscount"), screen);
             phone.Do("answer ok");
             Assert.True(popped);
             Assert.Null(again.Discount);

@@ -18,7 +18,7 @@ namespace LayersApp.Tests
 
         static string LayerFolder => Path.Combine(Phone.PlatformServices.DataFolder, "files", Historic);
 
-        static T[] Stored<T>() where T : class, new() =>
+        internal static T[] Stored<T>() where T : class, new() =>
             System.Threading.Tasks.Task.Run(() => CoreInit.Container.Resolve<ILocalDataContext>().GetAll<T>()).Result.ToArray();
 
         /// <summary>The layers tab with "Historisch De Bilt" downloaded from its detail page, back on the list.</summary>

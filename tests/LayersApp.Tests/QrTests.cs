@@ -16,7 +16,7 @@ namespace LayersApp.Tests
         const string Share = "https://share.example/share/";
 
         /// <summary>A PNG of the text as QR code (drawn with ZXing.Net), for the phone's scan command.</summary>
-        static string Qr(string text)
+        internal static string Qr(string text)
         {
             var path = Path.Combine(Path.GetTempPath(), "discover-qr-" + Environment.ProcessId + "-" + Guid.NewGuid() + ".png");
             File.WriteAllBytes(path, LayersApi.Media.QrPng(text));

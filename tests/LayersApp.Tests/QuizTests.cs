@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using LayersAppV3.Core.DataAccess;
 using LayersAppV3.Core.DataAccess.Entities;
 using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Logic;
@@ -23,7 +22,7 @@ namespace LayersApp.Tests
             Open = "71000000-0000-4000-8000-000000000004";
 
         /// <summary>The answers kept on the phone.</summary>
-        static List<AnswerEntity> Kept() => Task.Run(() => CoreInit.Container.Resolve<ILocalDataContext>().GetAll<AnswerEntity>()).Result.ToList();
+        static List<AnswerEntity> Kept() => OfflineTests.Stored<AnswerEntity>().ToList();
 
         /// <summary>The answers the service holds for the logged-in user.</summary>
         static IList<SelectedAnswer> Stored() => Task.Run(async () => await CoreInit.Container.Resolve<IServiceDataContext>().GetLayersService()
