@@ -5,6 +5,8 @@ using System.Threading;
 using LayersAppV3.Core.DataAccess;
 using LayersAppV3.Core.DataAccess.Entities;
 using LayersAppV3.Core.Init;
+using LayersAppV3.Core.ViewModels;
+using LayersAppV3.Core.ViewModels.Templates;
 using Newtonsoft.Json.Linq;
 using Unity;
 using Xunit;
@@ -96,6 +98,54 @@ namespace LayersApp.Tests
                 phone.Do("back");
                 phone.Do("link https://share.example/share/mylocation/f1000000-0000-4000-8000-000000000001");
                 Assert.Contains("No Internet", phone.Screen);
+            }
+            finally
+            {
+                TestPhone.StartService();
+            }
+        }
+
+        [Fact]
+        public void DownloadedLayerPagesFindTheirMediaOnThePhone()
+        {
+            var phone = WithHistoricDownloaded();
+            phone.Do("back");
+            try
+            {
+                TestPhone.StopService();
+                Thread.Sleep(1100); // the phone measures its connection at most once a second
+                phone.Do("tap \"Use Historisch De Bilt\"");
+                phone.Do($"tap {phone.NumberAfter("KNMI")}");
+                var audio = (AudioTemplateViewModel)Phone.Screen.Shown.Last().BindingContext;
+                phone.Do("tap 2");
+                var video = (VideoTemplateViewModel)Phone.Screen.Shown.Last().BindingContext;
+                phone.Do("back");
+                phone.Do($"tap {phone.NumberAfter("Museum De Bilt | Museum De Bilt")}");
+                var contact = (ContactTemplateViewModel)Phone.Screen.Shown.Last().BindingContext;
+                Assert.Equal(new[] { "knmi-verhaal.mp3", "knmi-1.png", "knmi-2.png", "knmi-film.mp4", "museum.png" }.Select(f => Path.Combine(LayerFolder, "127.0.0.1_5080_media_" + f)),
+                    audio.Images.Select(i => i.Url.UrlString).Prepend(audio.Audio).Append(video.Video).Append(contact.Image));
+            }
+            finally
+            {
+                TestPhone.StartService();
+            }
+        }
+
+        [Fact]
+        public void DownloadWithoutInternetSaysSoAndKeepsTheLayer()
+        {
+            var phone = DiscoverTests.Layers();
+            phone.Do("tap " + DiscoverTests.Row(phone, "Fietsroute Bilthoven"));
+            var detail = (LayerDetailViewModel)Phone.Screen.Shown.Last().BindingContext;
+            var layer = detail.Layer;
+            try
+            {
+                TestPhone.StopService();
+                Thread.Sleep(1100); // the phone measures its connection at most once a second
+                phone.Do("tap 4");
+                phone.Do("answer Download Layer");
+                Assert.Contains(ArTests.T("CantDownloadWhileOffline"), phone.Screen);
+                Assert.Same(layer, detail.Layer);
             }
             finally
             {

@@ -43,6 +43,9 @@ namespace LayersAppV3.Core.Helpers
                     break;
                 case TemplateId.Image:
                 case TemplateId.Gallery:
+                case TemplateId.Audio:
+                case TemplateId.Video:
+                case TemplateId.Contact:
                     foreach (TemplateRecord r in template.Records)
                     {
                         if (r.Content == null)
@@ -50,10 +53,14 @@ namespace LayersAppV3.Core.Helpers
                         switch (r.Field)
                         {
                             case TemplateField.Image:
+                            case TemplateField.PoiImage:
+                            case TemplateField.Audio:
+                            case TemplateField.Video:
                                 urls.Add(new UrlObject { Url = r.Content, Filename = r.Content.ConvertUrl() });
                                 break;
                             case TemplateField.MultipleImages:
-                                // Content for MultipleImages is a JSON array of URL strings;
+                            case TemplateField.Media1:
+                                // Content for MultipleImages and Media1 is a JSON array of URL strings;
                                 // malformed JSON throws and stops the whole method.
                                 JsonConvert.DeserializeObject<List<string>>(r.Content).ForEach(url => urls.Add(new UrlObject { Url = url, Filename = url.ConvertUrl() }));
                                 break;

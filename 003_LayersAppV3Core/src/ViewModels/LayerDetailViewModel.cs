@@ -310,7 +310,7 @@ public class LayerDetailViewModel : BaseViewModel
         IsBusy = true;
         try
         {
-            Layer = await _layersLogic.DownloadLayer(Layer!.Id, true, true, false, layer?.GameId);
+            Layer = await _layersLogic.DownloadLayer(Layer!.Id, true, true, false, layer?.GameId) ?? throw new LogicException(null, _translator.Get("CantDownloadWhileOffline"));
             ShowDownloadProgress = true;
             // The first call fetches the tour data; this second call downloads its content with
             // progress shown. Layer is replaced with what each call returns, so it ends as the
