@@ -111,8 +111,8 @@ namespace LayersApp.Tests
             phone.Run(() => search.SortChangedCommand.Execute(null));
             Assert.Equal("Kerstmarkt De Bilt", Results(phone.Screen)[0]);
 
-            // No page opens the tag picker either: its tags come from the service, the search keeps
-            // those starting with the text, a tap adds to the caller's tags and reset empties them.
+            // The tag picker on its own: its tags come from the service, the search keeps those
+            // starting with the text, a tap adds to the caller's tags and reset empties them.
             var tags = CoreInit.Container.Resolve<TagSelectViewModel>();
             var chosen = new LayersAppV3.Core.Helpers.ObservableRangeCollection<TagBindable> { new TagBindable() };
             Task.Run(() => tags.Init(chosen)).Wait();
@@ -125,6 +125,27 @@ namespace LayersApp.Tests
             tags.ResetCommand.Execute(null);
             Assert.Null(chosen.Single().Text);
             Assert.False(tags.DisplayTagList.Any(t => t.Selected));
+        }
+
+        [Fact]
+        public void TagsPickedOnTheFilterNarrowTheSearchAndResetClearsThem()
+        {
+            var phone = Layers();
+            phone.Do("tap \"FILTER\"");
+            phone.Do("tap " + phone.Number("Tap \"◆\"")); // the "+" of the tag row
+            phone.Do("type \"Search for tags\" na");
+            phone.Do("tap \"nature\"");
+            phone.Do("type \"Search for tags\" walk");
+            phone.Do("tap \"walking\"");
+            phone.Do("tap \"Done\"");
+            Assert.Contains("Tap \"walking | ◆\"", phone.Screen);
+            phone.Do("tap \"Save\"");
+            Assert.Contains("FILTER (1)", phone.Screen);
+            Assert.Equal(new[] { "Historisch De Bilt", "Fietsroute Bilthoven", "Stadswandeling Groningen" }, Results(phone.Screen));
+            phone.Do("tap \"FILTER\"");
+            Assert.DoesNotContain("walking", phone.Do("tap \"Reset\""));
+            phone.Do("tap \"Save\"");
+            Assert.Contains("FILTER (0)", phone.Screen);
         }
 
         [Fact]

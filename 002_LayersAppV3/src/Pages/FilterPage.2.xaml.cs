@@ -216,6 +216,27 @@ namespace LayersAppV3.Pages
             scrollContent.Children.Add(routeLengthStack);
             scrollContent.Children.Add(CreateSeparator());
 
+            // Tags
+            var tagsStack = new StackLayout
+            {
+                Margin = new Thickness(20)
+            };
+
+            tagsStack.Children.Add(new Label
+            {
+                FontFamily = FontResource("NunitoSemiBold"),
+                FontSize = 18,
+                Text = Translate("Tags")
+            });
+
+            var tagsRow = new StackLayout { Orientation = StackOrientation.Horizontal };
+            tagsRow.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Tags"));
+            BindableLayout.SetItemTemplateSelector(tagsRow, (DataTemplateSelector)Resources["PersonDataTemplateSelector"]);
+            tagsStack.Children.Add(new ScrollView { Orientation = ScrollOrientation.Horizontal, Content = tagsRow });
+
+            scrollContent.Children.Add(tagsStack);
+            scrollContent.Children.Add(CreateSeparator());
+
             // Categories
             var categoriesSection = new Grid
             {

@@ -4,7 +4,8 @@ using Xamarin.Forms;
 namespace LayersAppV3.TemplateSelectors
 {
     /// <summary>
-    /// A tag is shown as a chip; any other item (the entry that adds tags) as the "+" button.
+    /// A tag is shown as a chip; the placeholder without text (the entry that adds tags) as the "+"
+    /// button.
     /// </summary>
     public class TagChipTemplateSelector : DataTemplateSelector
     {
@@ -13,6 +14,6 @@ namespace LayersAppV3.TemplateSelectors
         public DataTemplate PlusButton { get; set; }
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
-            => item is TagBindable ? Chip : PlusButton;
+            => item is TagBindable tag && tag.Text != null ? Chip : PlusButton;
     }
 }

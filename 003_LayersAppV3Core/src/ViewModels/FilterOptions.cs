@@ -10,6 +10,7 @@ namespace LayersAppV3.Core.ViewModels
     {
         public int Range { get; set; }
         public List<PoiAndLayerCategory> SelectedCategories { get; set; }
+        public List<string> SelectedTags { get; set; }
         public int FilterCount { get; set; }
         public int MinimumRouteLength { get; set; }
         public int MaximumRouteLength { get; set; }

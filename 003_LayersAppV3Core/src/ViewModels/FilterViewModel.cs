@@ -3,7 +3,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using LayersAppV3.Core.Bindables;
+using LayersAppV3.Core.Dialogs;
+using LayersAppV3.Core.Exceptions;
 using LayersAppV3.Core.Helpers;
+using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Localization;
 using LayersDTO;
 using Xamarin.Forms;
@@ -12,6 +15,7 @@ namespace LayersAppV3.Core.ViewModels
 {
     public class FilterViewModel : BaseViewModel
     {
+        private readonly IDialogs _dialogs;
         private float _lowerRouteLength = 0;
         private float _upperRouteLength = 0;
         private int _range;
@@ -59,10 +63,18 @@ namespace LayersAppV3.Core.ViewModels
 
         public List<CategoryBindable> Categories { get; set; }
 
+        /// <summary>
+        /// The first entry is the "+" placeholder (Text null) that opens the tag page; the tag page
+        /// keeps it first and adds and removes the chosen tags after it.
+        /// </summary>
+        public ObservableRangeCollection<TagBindable> Tags { get; set; }
+
         public TaskCompletionSource<FilterOptions> CompletionSource { get; internal set; }
 
-        public FilterViewModel(ITranslator translator)
+        public FilterViewModel(ITranslator translator, IDialogs dialogs)
         {
+            _dialogs = dialogs;
+            Tags = new ObservableRangeCollection<TagBindable> { new TagBindable { TagTappedCommand = new Command(async () => await OpenTagsAsync()) } };
             Categories = CategoryListHelper.GetCategoryList(translator);
 
             foreach (var c in Categories)
@@ -82,6 +94,9 @@ namespace LayersAppV3.Core.ViewModels
             if (currentModel.Categories != null)
                 foreach (var cat in currentModel.Categories)
                     Categories.FirstOrDefault(c => c.PoiAndLayerCategory == cat).Selected = true;
+
+            if (currentModel.Tags != null)
+                Tags.AddRange(currentModel.Tags.Select(t => new TagBindable { Text = t }));
         }
 
         private void Reset()
@@ -89,6 +104,7 @@ namespace LayersAppV3.Core.ViewModels
             // 99999 is above 50, so Range becomes Unlimited and is not counted as a filter.
             Range = 99999;
             Categories.ForEach(c => c.Selected = false);
+            Tags.ReplaceRange(Tags.Take(1));
             LowerRouteLength = 0;
             UpperRouteLength = 51;
         }
@@ -101,6 +117,7 @@ namespace LayersAppV3.Core.ViewModels
             int count = 0;
 
             if (Categories.Any(c => c.Selected)) count++;
+            if (Tags.Count > 1) count++;
             if (Range < 51) count++;
             // Any route length other than the full 0 to 51 span counts as one filter.
             if (UpperRouteLength < 51 || LowerRouteLength > 0) count++;
@@ -112,6 +129,23 @@ namespace LayersAppV3.Core.ViewModels
         {
             cat.Selected = !cat.Selected;
             DependencyService.Get<IHapticFeedBack>().VibrateLight();
+        }
+
+        private async Task OpenTagsAsync()
+        {
+            var tagvm = await CoreInit.Container.ResolveAsync<TagSelectViewModel>();
+            try
+            {
+                // The tag page works on Tags itself, so its choice shows here when it closes.
+                await tagvm.Init(Tags);
+            }
+            catch (LogicException e)
+            {
+                // Offline the tags cannot be fetched, and the tag page is not opened.
+                await _dialogs.ShowDialog(e.Title, e.Message);
+                return;
+            }
+            await Navigation.PushModalAsync(ViewFactory.Instance.CreatePage(tagvm));
         }
 
         public override bool OnBackPressed()
@@ -132,6 +166,7 @@ namespace LayersAppV3.Core.ViewModels
                 MaximumRouteLength = UpperRouteLength == 51 ? 99999 : (int)UpperRouteLength,
                 MinimumRouteLength = LowerRouteLength == 51 ? 99999 : (int)LowerRouteLength,
                 SelectedCategories = new List<PoiAndLayerCategory>(selectedCategories),
+                SelectedTags = Tags.Skip(1).Select(t => t.Text).ToList(),
                 FilterCount = filterCount
             };
 

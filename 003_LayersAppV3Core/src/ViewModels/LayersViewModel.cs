@@ -526,6 +526,7 @@ namespace LayersAppV3.Core.ViewModels
             LayerSearchModel.MinimumRouteLength = filters.MinimumRouteLength;
             LayerSearchModel.MaximumRouteLength = filters.MaximumRouteLength;
             LayerSearchModel.Categories = filters.SelectedCategories;
+            LayerSearchModel.Tags = filters.SelectedTags;
             FilterCount = filters.FilterCount;
             // On success the block stays up. The reload raised here sets it again and clears it
             // once the layers are loaded.
