@@ -73,8 +73,6 @@ namespace LayersAppV3
             // built here.
             HomeViewModel viewModel = (HomeViewModel)CoreInit.Container.Resolve(typeof(HomeViewModel));
 
-            // Kept in a field because link handling pushes and pops modals on this page's
-            // navigation, even after MainPage is replaced.
             page = (HomePage)ViewFactory.Instance.CreatePage(viewModel);
             MainPage = page;
         }
@@ -316,11 +314,11 @@ namespace LayersAppV3
                 // Open modals are cleared first so the new page is not stacked on top of an
                 // earlier link's page.
                 await PopAllModals();
-                CustomTabbedPage newPage = new CustomTabbedPage();
-                newPage.Init();
                 // A non-Guid id becomes a LogicException and is shown as a dialog by the caller.
                 if (!Guid.TryParse(id, out Guid layerId))
                     throw new LogicException("invalid id", null, null, ResultCode.Unknown);
+                CustomTabbedPage newPage = new CustomTabbedPage();
+                newPage.Init();
                 newPage.SetNavigationArgument(new QrLayerIdArgument(layerId));
                 TrySetIsBusy(false);
                 await MainThread.InvokeOnMainThreadAsync<Page>(() => MainPage = newPage);
@@ -339,10 +337,10 @@ namespace LayersAppV3
             else if (url.ToLower().Contains("/share/account/"))
             {
                 await PopAllModals();
-                CustomTabbedPage newPage = new CustomTabbedPage();
-                newPage.Init();
                 if (!Guid.TryParse(id, out Guid accountId))
                     throw new LogicException("invalid id", null, null, ResultCode.Unknown);
+                CustomTabbedPage newPage = new CustomTabbedPage();
+                newPage.Init();
                 newPage.SetNavigationArgument(new QrAccountArgument(accountId));
                 TrySetIsBusy(false);
                 await MainThread.InvokeOnMainThreadAsync<Page>(() => MainPage = newPage);
@@ -369,14 +367,14 @@ namespace LayersAppV3
         #endregion
 
         /// <summary>
-        /// Modals are popped one at a time without animation until the stack of the home page is
+        /// Modals are popped one at a time without animation until the stack of the page shown is
         /// empty.
         /// </summary>
         private async Task PopAllModals()
         {
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
-                while (page.Navigation.ModalStack.Any()) await page.Navigation.PopModalAsync(false);
+                while (MainPage.Navigation.ModalStack.Any()) await MainPage.Navigation.PopModalAsync(false);
             });
            
         }

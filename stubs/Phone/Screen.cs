@@ -103,7 +103,18 @@ namespace Phone
                 MainQueue.Run(page.SendDisappearing);
             _shown = new List<Page>();
             _asleep = false;
-            MainQueue.Run(() => createApp().SendStart());
+            MainQueue.Run(() =>
+            {
+                var app = createApp();
+                // As Android's platform does for a new MainPage, the modal pages over the old one are dropped.
+                app.PropertyChanged += (_, e) =>
+                {
+                    if (e.PropertyName == nameof(Application.MainPage))
+                        while (app.MainPage.Navigation.ModalStack.Count > 0)
+                            app.MainPage.Navigation.PopModalAsync(false);
+                };
+                app.SendStart();
+            });
             return Do(null);
         }
 

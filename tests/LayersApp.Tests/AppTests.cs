@@ -46,5 +46,17 @@ namespace LayersApp.Tests
             });
             Assert.True(failed.Count == 0, string.Join("\n\n", failed));
         }
+
+        [Fact]
+        public void ALinkWithABadIdLeavesTheMapWorking()
+        {
+            var phone = DiscoverTests.Layers();
+            phone.Do("link https://share.example/share/layer/not-a-guid");
+            Assert.Contains("-- Alert \"invalid id\" --", phone.Screen);
+            phone.Do("answer ok");
+            phone.Do("tap \"Use Historisch De Bilt\"");
+            Assert.Equal("Historisch De Bilt", CoreInit.LayersViewModelInstance.MapControlModel.Layer?.Name);
+            Assert.Contains("Item PoiFrame \"Dorpskerk", phone.Screen);
+        }
     }
 }

@@ -92,6 +92,19 @@ namespace LayersApp.Tests
             Assert.Null(again.Discount);
         }
 
+        [Fact]
+        public void ARefusedDiscountOffersNoExchange()
+        {
+            var phone = TestPhone.Start();
+            phone.Do("tap \"Games\"");
+            ArTests.SignIn(phone);
+            phone.Do("link https://layers.example/share/discount/" + Guid.NewGuid());
+            Assert.Contains(ArTests.T("DiscountDoesNotExist"), phone.Screen);
+            phone.Do("answer ok");
+            Assert.Contains("== DiscountDetailPage", phone.Screen);
+            Assert.DoesNotContain("Tap \"" + ArTests.T("Exchange") + "\"", phone.Screen);
+        }
+
         static ArCoinsTransactionViewModel Coins(string templateId, int amount) =>
             new ArCoinsTransactionViewModel(new BaseTemplate
             {

@@ -69,6 +69,17 @@ namespace LayersApp.Tests
             Assert.Contains("Label \"15\"", phone.Screen);
             Assert.Contains("Map (2 pins, 0 lines)", phone.Screen);
 
+            phone.Do($"tap {phone.NumberAfter("Vraag 2: de afkorting")}");
+            phone.Do("type \"Entry\" KNMI");
+            phone.Do("tap \"Submit answer\"");
+            phone.Do("tap 2");
+            phone.Do("tap \"b. Meteorologisch\"");
+            phone.Do("tap \"Submit answer\"");
+            Assert.Contains("Label \"The answer is correct. Congratz!\"", phone.Screen);
+            phone.Do("back");
+            Assert.DoesNotContain("PopOverPage", phone.Screen);
+            Assert.Contains("Map (3 pins, 0 lines)", phone.Screen);
+
             phone.Do($"tap {phone.NumberAfter("Opdracht: de dorpspomp")}");
             Assert.Contains("Label \"Maak een foto van de oude dorpspomp.\"", phone.Screen);
             phone.Do("photo " + picture);
@@ -77,7 +88,7 @@ namespace LayersApp.Tests
             phone.Do("tap \"Submit answer\"");
             Assert.Contains("Label \"The answer is correct. Congratz!\"", phone.Screen);
             phone.Do("back");
-            Assert.Contains("== PopOverPage (popup) ==\n[1] Tap \"+30 points\"", phone.Screen);
+            Assert.Contains("== PopOverPage (popup) ==\n[1] Tap \"+45 points\"", phone.Screen);
 
             var stored = Stored();
             Assert.Equal(new[] { (MultipleChoice, true), (Photo, true), (Open, true) }, stored.OrderBy(a => a.QuestionId).Select(a => (a.QuestionId, a.Correct)));

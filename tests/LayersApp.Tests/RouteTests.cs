@@ -45,6 +45,23 @@ namespace LayersApp.Tests
         }
 
         [Fact]
+        public void ARouteOpenedFromTheMapShowsItsDuration()
+        {
+            var phone = WalkingRoute();
+            phone.Do("tap 1");
+            phone.Do("tap 2");
+            phone.Do("tap \"Save route\"");
+            phone.Do("type \"(Title)\" Mijn rondje");
+            phone.Do("tap \"Save route\"");
+            phone.Do("tap \"Mijn rondje\"");
+            phone.Do("tap \"Load layer\"");
+            phone.Do("tap \"CarouselLayersOnMap\"");
+            phone.Do("tap \"Info\""); // the route's card
+            Assert.Contains("== RouteDetailPage (modal) ==", phone.Screen);
+            Assert.Contains("00:04 (hour)", phone.Screen);
+        }
+
+        [Fact]
         public void WaypointsCanBeTakenOffAndANameIsRequired()
         {
             var phone = AccountTests.Profile();

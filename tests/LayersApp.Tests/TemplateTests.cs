@@ -96,6 +96,15 @@ namespace LayersApp.Tests
         }
 
         [Fact]
+        public void TheContactPageShowsItsPicture()
+        {
+            var phone = MapTests.OnMap("Historisch De Bilt");
+            phone.Do($"tap {phone.NumberAfter("Museum De Bilt | Museum De Bilt")}");
+            Assert.Contains("== PoiCarouselPage > ContactTemplate (modal) ==", phone.Screen);
+            Assert.Contains("Image http://127.0.0.1:5080/media/museum.png", phone.Screen);
+        }
+
+        [Fact]
         public void OnlyWebAddressesLoadAndUnknownKindsShowAsText()
         {
             TestPhone.Start();

@@ -137,7 +137,7 @@ namespace LayersAppV3.Core.ViewModels.PersonalRoutes
                         RouteLengthMeters = Route.RouteLengthMeters,
                         RouteNodePois = Route.RouteNodePois,
                         RouteType = Route.RouteType,
-                        DurationMilliseconds = Route.Duration.Milliseconds
+                        DurationMilliseconds = (long)Route.Duration.TotalMilliseconds
                     };
                     
                     await CoreInit.LayersViewModelInstance.LoadFromDetail(mappedLayerRoute);

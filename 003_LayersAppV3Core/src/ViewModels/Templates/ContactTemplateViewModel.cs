@@ -142,9 +142,6 @@ namespace LayersAppV3.Core.ViewModels.Templates
             {
                 return DependencyService.Get<ISaveAndLoad>().LoadFile(GetTemplateValue(TemplateField.PoiImage).ConvertUrl(), Template?.Layer?.Id);
             }
-            // Online, the current Image value is written into the image field before it is read
-            // back, so the returned value is whatever Image held.
-            SetTemplateValue(Image, TemplateField.PoiImage);
             return GetTemplateValue(TemplateField.PoiImage);
         }
 
