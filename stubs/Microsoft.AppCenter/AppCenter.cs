@@ -27,11 +27,12 @@ namespace Microsoft.AppCenter
 
         /// <summary>
         /// The id is made on first use and kept in the app data folder, so it stays the same for
-        /// the install. The folder is read from the environment on every call.
+        /// the install. The folder (LocalApplicationData, the app's own on the phone) is read from the
+        /// environment on every call.
         /// </summary>
         public static Task<Guid> GetInstallIdAsync()
         {
-            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "LayersApp");
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify);
             var file = Path.Combine(folder, "appcenter-install-id");
             lock (_lock)
             {

@@ -128,9 +128,13 @@ namespace Phone
         static readonly HttpClient Http = new HttpClient();
         static readonly HashSet<Timer> Timers = new HashSet<Timer>();
 
-        /// <summary>The app's data folder (the one the Xamarin.Essentials stand-in uses as AppDataDirectory).</summary>
+        /// <summary>
+        /// The app's data folder, LocalApplicationData/LayersApp of this machine (also before that exists). Platform.Init
+        /// makes it the app's LocalApplicationData, as Android gives each app its own files folder; the Xamarin.Essentials
+        /// and AppCenter stand-ins keep their files there too.
+        /// </summary>
         public static string DataFolder { get; } =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "LayersApp");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "LayersApp");
 
         public bool IsInvokeRequired => !MainQueue.IsMainThread;
 
@@ -295,6 +299,7 @@ namespace Phone
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             Directory.CreateDirectory(PlatformServices.DataFolder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", PlatformServices.DataFolder);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the phone's screen and touch (on Android, the Forms renderers and the user's fingers): prints the
-// shown page as text once the main thread is idle, numbers what can be tapped or typed, and plays commands from
+// shown page as text once the app is idle, numbers what can be tapped or typed, and plays commands from
 // standard input on it. Alerts, action sheets and prompts come through Forms' MessagingCenter signals.
 using System;
 using System.Collections;
@@ -142,17 +142,37 @@ namespace Phone
             MainQueue.Wake();
         }
 
-        /// <summary>Runs the main thread until it is idle, then lets the pages that became visible appear; again while that changes anything.</summary>
+        /// <summary>
+        /// Runs the main thread until the app is idle (no web request open and no work of its own left on the thread pool,
+        /// whence it posts back to the main thread), then lets the pages that became visible appear; again while that
+        /// changes anything.
+        /// </summary>
         static void Settle()
         {
             for (int round = 0; round < 10; round++)
             {
-                MainQueue.RunUntil(Quiet, limit: TimeSpan.FromSeconds(30), busy: () => HttpWatch.Active > 0);
+                MainQueue.RunUntil(Quiet, limit: TimeSpan.FromSeconds(30), busy: () => HttpWatch.Active > 0 || PoolBusy());
                 bool changed = false;
                 MainQueue.Run(() => changed = UpdateShown());
                 if (!changed)
                     return;
             }
+        }
+
+        static int _poolIdle = int.MaxValue;
+
+        /// <summary>
+        /// Work queued or running on the thread pool (Task.Run, database calls, continuations off the main thread). The
+        /// calling thread, when it is a pool thread, and the pool threads busy all along (a test host's reader: the
+        /// fewest seen busy) are not the app's work.
+        /// </summary>
+        static bool PoolBusy()
+        {
+            ThreadPool.GetMaxThreads(out int max, out _);
+            ThreadPool.GetAvailableThreads(out int available, out _);
+            int busy = max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+            _poolIdle = Math.Min(_poolIdle, busy);
+            return ThreadPool.PendingWorkItemCount > 0 || busy > _poolIdle;
         }
 
         // ---------- pages ----------

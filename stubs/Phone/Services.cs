@@ -200,10 +200,10 @@ namespace Phone
         public void CheckLocationAlwaysIOS() { }
     }
 
-    /// <summary>The device's file store: folder folderId under the data folder's "files" folder.</summary>
+    /// <summary>The device's file store: folder folderId under the data folder (no id: the data folder itself, where FileHelper keeps photos).</summary>
     public class SaveAndLoad : ISaveAndLoad
     {
-        static string Folder(string folderId) => Path.Combine(PlatformServices.DataFolder, "files", folderId ?? "");
+        static string Folder(string folderId) => Path.Combine(PlatformServices.DataFolder, folderId ?? "");
 
         public string LoadFile(string fileName, string folderId)
         {
@@ -223,7 +223,7 @@ namespace Phone
 
         public void DeleteFile(string fileName, string folderId)
         {
-            if (!string.IsNullOrEmpty(fileName))
+            if (!string.IsNullOrEmpty(fileName) && Directory.Exists(Folder(folderId)))
                 File.Delete(Path.Combine(Folder(folderId), fileName));
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials (its served build only throws): a screenshot result holding the
-// PNG bytes of a capture, taken by the phone stand-in's drawing of its screen.
+// PNG bytes of a capture, which the phone stand-in gives as a blank image of the screen's size.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -14,7 +14,7 @@ namespace Xamarin.Essentials
     public static class Screenshot
     {
         /// <summary>
-        /// Set by the phone stand-in: draws the screen and returns it as PNG bytes. While unset,
+        /// Set by the phone stand-in: returns the capture as PNG bytes. While unset,
         /// this device cannot take screenshots.
         /// </summary>
         public static Func<byte[]> Capture { get; set; }

@@ -37,13 +37,13 @@ namespace Xamarin.Essentials
     }
 
     /// <summary>
-    /// The app's own data folder: LocalApplicationData/LayersApp, worked out on every use, so a
-    /// changed XDG_DATA_HOME is followed.
+    /// The app's own data folder: LocalApplicationData, which the phone stand-in makes the app's own
+    /// folder (as on Android), worked out on every use, so a changed XDG_DATA_HOME is followed.
     /// </summary>
     internal static class FileSystem
     {
         public static string AppDataDirectory =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "LayersApp");
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify);
     }
 
     /// <summary>String pairs kept in one JSON file, read and written whole on every call.</summary>

@@ -18,7 +18,7 @@ namespace LayersApp.Tests
     {
         const string Historic = "c1000000-0000-4000-8000-000000000001";
 
-        static string LayerFolder => Path.Combine(Phone.PlatformServices.DataFolder, "files", Historic);
+        static string LayerFolder => Path.Combine(Phone.PlatformServices.DataFolder, Historic);
 
         internal static T[] Stored<T>() where T : class, new() =>
             System.Threading.Tasks.Task.Run(() => CoreInit.Container.Resolve<ILocalDataContext>().GetAll<T>()).Result.ToArray();

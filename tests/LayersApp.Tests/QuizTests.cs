@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using LayersAppV3.Core.DataAccess.Entities;
+using LayersAppV3.Core.Helpers;
 using LayersAppV3.Core.Init;
 using LayersAppV3.Core.Logic;
 using LayersAppV3.Core.Service;
@@ -164,6 +165,19 @@ namespace LayersApp.Tests
             phone.Do("answer Reset game");
             Assert.Contains("Do you want to delete your progress?", phone.Screen);
             phone.Do("answer yes");
+            Assert.Empty(Kept());
+        }
+
+        [Fact]
+        public void ResettingTheGameRemovesAPhotoAnswersFile()
+        {
+            TestPhone.Start();
+            var answers = CoreInit.Container.Resolve<IAnswerLogic>();
+            var photo = Task.Run(() => FileHelper.SaveFile($"{DateTime.Now.Ticks}.png", new MemoryStream(new byte[] { 1 }))).Result;
+            Task.Run(() => answers.SaveAnswer(Photo, Guid.NewGuid().ToString(), true, 30, photo)).Wait();
+            Assert.True(File.Exists(Path.Combine(Phone.PlatformServices.DataFolder, photo)));
+            Task.Run(() => answers.ResetGame()).Wait();
+            Assert.False(File.Exists(Path.Combine(Phone.PlatformServices.DataFolder, photo)));
             Assert.Empty(Kept());
         }
     }

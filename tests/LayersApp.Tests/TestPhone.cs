@@ -22,7 +22,6 @@ namespace LayersApp.Tests
         static TestPhone()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
-            Directory.CreateDirectory(DataHome); // the phone's data folder is under it only when it exists
             var service = new Uri(LayersApi.Server.DefaultUrl);
             if (!Answers(service))
                 _service = LayersApi.Server.Start(LayersApi.Server.DefaultUrl);
