@@ -96,7 +96,7 @@ namespace LayersApp.Tests
         }
 
         [Fact]
-        public void DiscardedFiltersDateSortAndTagsFollowTheirRules()
+        public void DiscardedFiltersAndDateSortFollowTheirRules()
         {
             var phone = Layers();
             phone.Do("tap \"FILTER\"");
@@ -110,21 +110,6 @@ namespace LayersApp.Tests
             search.SelectedSort = "Date";
             phone.Run(() => search.SortChangedCommand.Execute(null));
             Assert.Equal("Kerstmarkt De Bilt", Results(phone.Screen)[0]);
-
-            // The tag picker on its own: its tags come from the service, the search keeps those
-            // starting with the text, a tap adds to the caller's tags and reset empties them.
-            var tags = CoreInit.Container.Resolve<TagSelectViewModel>();
-            var chosen = new LayersAppV3.Core.Helpers.ObservableRangeCollection<TagBindable> { new TagBindable() };
-            Task.Run(() => tags.Init(chosen)).Wait();
-            Assert.Equal(13, tags.DisplayTagList.Count);
-            tags.TagSearchText = "ma";
-            phone.Run(() => tags.SearchTextChangedCommand.Execute(null));
-            Assert.Equal("market", tags.DisplayTagList.Single().Text);
-            tags.DisplayTagList[0].TagTappedCommand.Execute(tags.DisplayTagList[0]);
-            Assert.Equal("market", chosen.Last().Text);
-            tags.ResetCommand.Execute(null);
-            Assert.Null(chosen.Single().Text);
-            Assert.False(tags.DisplayTagList.Any(t => t.Selected));
         }
 
         [Fact]

@@ -84,7 +84,6 @@ namespace LayersApp.Tests
             try
             {
                 TestPhone.StopService();
-                Thread.Sleep(1100); // the phone measures its connection at most once a second
                 Assert.Equal(Xamarin.Essentials.NetworkAccess.None, Xamarin.Essentials.Connectivity.NetworkAccess);
                 phone.Do("tap \"Games\"");
                 Assert.Equal(new[] { "Historisch De Bilt" }, DiscoverTests.Results(phone.Screen));
@@ -113,7 +112,6 @@ namespace LayersApp.Tests
             try
             {
                 TestPhone.StopService();
-                Thread.Sleep(1100); // the phone measures its connection at most once a second
                 phone.Do("tap \"Use Historisch De Bilt\"");
                 phone.Do($"tap {phone.NumberAfter("KNMI")}");
                 var audio = (AudioTemplateViewModel)Phone.Screen.Shown.Last().BindingContext;
@@ -141,7 +139,6 @@ namespace LayersApp.Tests
             try
             {
                 TestPhone.StopService();
-                Thread.Sleep(1100); // the phone measures its connection at most once a second
                 phone.Do("tap 4");
                 phone.Do("answer Download Layer");
                 Assert.Contains(ArTests.T("CantDownloadWhileOffline"), phone.Screen);

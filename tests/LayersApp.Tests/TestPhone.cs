@@ -59,8 +59,14 @@ namespace LayersApp.Tests
             return phone;
         }
 
-        /// <summary>The web service goes down: the phone reaches nothing at its address.</summary>
+        /// <summary>The web service goes down: the phone reaches nothing at its address, and sees so.</summary>
         public static void StopService()
+        {
+            Shutdown();
+            System.Threading.Thread.Sleep(1100); // the phone measures its connection at most once a second
+        }
+
+        static void Shutdown()
         {
             var service = _service;
             _service = null;
@@ -71,7 +77,7 @@ namespace LayersApp.Tests
         /// <summary>The web service starts again, from the given seed (default: its own), its earlier state gone.</summary>
         public static void StartService(string seedPath = null)
         {
-            StopService();
+            Shutdown();
             _service = System.Threading.Tasks.Task.Run(() => LayersApi.Server.Start(LayersApi.Server.DefaultUrl, seedPath)).Result;
             System.Threading.Thread.Sleep(1100); // the phone measures its connection at most once a second
         }
