@@ -90,7 +90,8 @@ namespace Phone
                 var left = quiet - (now - lastWork);
                 if (left <= TimeSpan.Zero)
                     return;
-                _signal.WaitOne(left);
+                // The app's other work is looked at every 50 ms of the quiet time, not only at its end.
+                _signal.WaitOne(busy != null && left > TimeSpan.FromMilliseconds(50) ? TimeSpan.FromMilliseconds(50) : left);
             }
         }
 
