@@ -506,7 +506,7 @@ namespace Phone
                     return true;
                 case Image _:
                     return true;
-                case FFImageLoading.Forms.CachedImage cached when tap == null && showPlainLabels && cached.Source is UriImageSource:
+                case FFImageLoading.Forms.CachedImage cached when tap == null && showPlainLabels && (cached.Source is UriImageSource || cached.Source is FileImageSource):
                     Line("Image " + Source(cached.Source));
                     return true;
                 case Slider slider:

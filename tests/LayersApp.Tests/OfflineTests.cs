@@ -130,6 +130,23 @@ namespace LayersApp.Tests
         }
 
         [Fact]
+        public void DownloadedQuizQuestionShowsItsPictureFromThePhone()
+        {
+            var phone = DiscoverTests.Layers();
+            phone.Do("tap " + DiscoverTests.Row(phone, "Quiz De Bilt"));
+            phone.Do("answer no");
+            phone.Do("tap 4");
+            phone.Do("answer Download Layer");
+            phone.Do("tap \"Use on the map\"");
+            phone.Do("answer no");
+            phone.Do("tap \"Open\"");
+            var question = (MutipleChoiceTemplateViewModel)Phone.Screen.Shown.Last().BindingContext;
+            var picture = Path.Combine(Phone.PlatformServices.DataFolder, "c1000000-0000-4000-8000-000000000003", "127.0.0.1_5080_media_knmi-1.png");
+            Assert.Equal(picture, question.Images.Single().UrlString);
+            Assert.True(File.Exists(picture));
+        }
+
+        [Fact]
         public void DownloadWithoutInternetSaysSoAndKeepsTheLayer()
         {
             var phone = DiscoverTests.Layers();

@@ -46,6 +46,10 @@ namespace LayersAppV3.Core.Helpers
                 case TemplateId.Audio:
                 case TemplateId.Video:
                 case TemplateId.Contact:
+                case TemplateId.Media:
+                case TemplateId.MultipleChoice:
+                case TemplateId.OpenQuestion:
+                case TemplateId.ImageAssignment:
                     foreach (TemplateRecord r in template.Records)
                     {
                         if (r.Content == null)
@@ -60,7 +64,9 @@ namespace LayersAppV3.Core.Helpers
                                 break;
                             case TemplateField.MultipleImages:
                             case TemplateField.Media1:
-                                // Content for MultipleImages and Media1 is a JSON array of URL strings;
+                            case TemplateField.Media:
+                            case TemplateField.Images:
+                                // Content for these lists is a JSON array of URL strings;
                                 // malformed JSON throws and stops the whole method.
                                 JsonConvert.DeserializeObject<List<string>>(r.Content).ForEach(url => urls.Add(new UrlObject { Url = url, Filename = url.ConvertUrl() }));
                                 break;
