@@ -66,7 +66,10 @@ namespace LayersAppV3.Behaviors
 
                 // IsVisible is cleared only after both animations complete, so the footer stays
                 // drawn while it fades out.
-                view.IsVisible = false;
+                if (!this.IsPopupVisible)
+                {
+                    view.IsVisible = false;
+                }
             }
         }
     }
