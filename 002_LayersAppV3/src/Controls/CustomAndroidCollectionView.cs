@@ -66,13 +66,13 @@ namespace LayersAppV3.Controls
                     case AndroidScrollState.Settling:
                         break;
                     case AndroidScrollState.Idle:
-                        _scrollToEnded?.TrySetResult(true);
+                        var completedScrollTo = _scrollToEnded?.TrySetResult(true) == true;
                         if (Device.RuntimePlatform == Device.Android)
                         {
                             ImageService.Instance.SetPauseWork(false);
                             // A user drag sets _manualScrolling, so Idle after a drag is left to
                             // the timer; this branch covers programmatic scrolls only.
-                            if (!_manualScrolling)
+                            if (!_manualScrolling && !completedScrollTo)
                             {
                                 var onScrollStoppedEventArgs = new OnScrollStoppedEventArgs(_currentCenterIndex, _manualScrolling);
                                 OnScrollStopped?.Invoke(this, onScrollStoppedEventArgs);
@@ -114,9 +114,8 @@ namespace LayersAppV3.Controls
         public async Task ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.Center, bool animate = true)
         {
             var carouselItemsAsLayers = ItemsSource as ObservableRangeCollection<Layer>;
-            // Only negative indexes are rejected here; an index past the end of the list still
-            // reaches base.ScrollTo.
-            if (index < 0 || carouselItemsAsLayers == null || !carouselItemsAsLayers.Any())
+            // Negative indexes and indexes past the end of the list are rejected here.
+            if (index < 0 || carouselItemsAsLayers == null || !carouselItemsAsLayers.Any() || index >= carouselItemsAsLayers.Count)
             {
                 var error = new Exception($"Carousel index buiten lijst, index was: {index} en carousel heeft een lengte van: {carouselItemsAsLayers?.Count}.");
                 Crashes.TrackError(error);
