@@ -16,7 +16,7 @@ namespace LayersAppV3.Controls
             // A value of zero or less disables the limit.
             if (MaxCharLength > 0)
             {
-                if (oldNumDec.Text.Length > MaxCharLength)
+                if (oldNumDec.Text != null && oldNumDec.Text.Length > MaxCharLength)
                 {
                     string overrideText = oldNumDec.Text;
                     // Drops the last character. Setting Text raises this handler again, so 13
