@@ -18,7 +18,8 @@ namespace LayersAppV3.Controls.Popups
 
         /// <summary>
         /// Runs on every size change; widths below 1 are skipped because the frame has no real
-        /// bounds yet. Stores the resting bounds and parks the frame one height above them, e.g. Y
+        /// bounds yet, and later sizes are skipped once the bounds are stored. On the first real
+        /// size, stores the resting bounds and parks the frame one height above them, e.g. Y
         /// 8 and height 80 give Y -72.
         /// </summary>
         protected override void OnSizeAllocated(double width, double height)
@@ -29,6 +30,7 @@ namespace LayersAppV3.Controls.Popups
                 return;
             }
             _boundsOfFrame = mainFrame.Bounds;
+            _boundsSet = true;
             mainFrame.Layout(new Rectangle(_boundsOfFrame.X, _boundsOfFrame.Y - _boundsOfFrame.Height, _boundsOfFrame.Width, _boundsOfFrame.Height));
         }
 
