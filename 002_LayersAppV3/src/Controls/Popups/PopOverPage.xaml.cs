@@ -29,6 +29,7 @@ namespace LayersAppV3.Controls.Popups
                 return;
             }
             _boundsOfFrame = mainFrame.Bounds;
+            _boundsSet = true;
             mainFrame.Layout(new Rectangle(_boundsOfFrame.X, _boundsOfFrame.Y + _boundsOfFrame.Height, _boundsOfFrame.Width, _boundsOfFrame.Height));
         }
 
