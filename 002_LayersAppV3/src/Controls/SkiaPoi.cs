@@ -410,7 +410,7 @@ namespace LayersAppV3.Controls
 			var text = _selectedCategory?.IconGlyph;
 			// Same rule as the unselected pin: no glyph, no icon.
 			if (string.IsNullOrEmpty(text)) return;
-			paint.MeasureText(text, ref r);
+			paintText.MeasureText(text, ref r);
 
 			if (text.Length > 0)
 				canvas.DrawText(text, midX - textSize / 10, midX + r.Height / 2, paintText);
