@@ -18,6 +18,13 @@ namespace LayersAppV3.Pages
             RouteLengthSlider.FormatLabel += FormatLabel;
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            RouteLengthSlider.FormatLabel -= FormatLabel;
+            RouteLengthSlider.FormatLabel += FormatLabel;
+        }
+
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
