@@ -173,6 +173,7 @@ namespace LayersAppV3.Pages.Templates
             base.OnDisappearing();
             try
             {
+                CrossMediaManager.Current.StateChanged -= StopAudioImmediatelyOniOS;
                 if (!CrossMediaManager.Current.IsStopped())
                     await CrossMediaManager.Current.Stop();
 
