@@ -157,6 +157,9 @@ namespace LayersAppV3.Core.Helpers
             if (newLayer == null || newLayer?.ImageUrl == oldLayer?.ImageUrl)
                 return;
 
+            if (newLayer.ImageUrl == null)
+                return;
+
             UrlObject url = new UrlObject { Url = newLayer.ImageUrl, Filename = newLayer.ImageUrl.ConvertUrl() };
             // URLs containing "placeholder" are never downloaded.
             if (newLayer.ImageUrl.Contains("placeholder"))
