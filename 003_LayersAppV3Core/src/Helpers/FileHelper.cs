@@ -35,8 +35,10 @@ namespace LayersAppV3.Core.Helpers
 
         public static async Task DeletePhotoFolder()
         {
-            // This targets the folder path itself with File.Delete.
-            File.Delete(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData));
+            // Photos are kept as flat "<ticks>.png" files in this folder, beside the database,
+            // preferences and downloads, so only those photo files are deleted.
+            foreach (var file in Directory.GetFiles(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "*.png"))
+                File.Delete(file);
         }
 
         public static async Task DeletePhotos(ObservableCollection<Photo> photos)
