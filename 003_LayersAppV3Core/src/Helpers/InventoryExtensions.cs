@@ -7,13 +7,14 @@ namespace LayersAppV3.Core.Helpers
     public static class InventoryExtensions
     {
         /// <summary>
-        /// Deferred: groups are computed and items mutated only when the result is enumerated.
+        /// Eager: groups are computed and items mutated once, when this method is called.
         /// </summary>
         public static IEnumerable<InventoryItem> GroupByInventoryItem(this List<InventoryItem> list)
         {
             return list
                 .GroupBy(i => i.ArItemId)
-                .Select(g => CollectiveInventoryItemQuantity(g));
+                .Select(g => CollectiveInventoryItemQuantity(g))
+                .ToList();
         }
 
         /// <summary>
