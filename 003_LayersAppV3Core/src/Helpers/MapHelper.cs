@@ -782,8 +782,8 @@ namespace LayersAppV3.Core.Helpers
                         
                         try
                         {
-                            // Deserialising a JSON null leaves images null, and the Any() below
-                            // would then throw. A parse failure keeps the empty list, so the
+                            // Deserialising a JSON null leaves images null, which the check below
+                            // passes over. A parse failure keeps the empty list, so the
                             // search moves on.
                             images = JsonConvert.DeserializeObject<List<string>>(r.Content);
                         }
@@ -800,7 +800,7 @@ namespace LayersAppV3.Core.Helpers
                             Crashes.TrackError(jsonException, properties);
                         }
                         
-                        if (!images.Any())
+                        if (images == null || !images.Any())
                         {
                             continue;
                         }
