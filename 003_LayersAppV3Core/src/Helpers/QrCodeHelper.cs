@@ -167,20 +167,27 @@ namespace LayersAppV3.Core.Helpers
                                     if (_isloading)
                                         return;
                                     _isloading = true;
-                                    var session = await poiAvailabilityLogic.JoinSession(id);
-                                    if (session == null)
+                                    try
                                     {
+                                        var session = await poiAvailabilityLogic.JoinSession(id);
+                                        if (session == null)
+                                        {
+                                            _isloading = false;
+                                            await dialogs.ShowDialog(translator.Get("SomethingWentWrongTitle"), translator.Get("SomethingWentWrongMessage"), null, "OK");
+                                            return;
+                                        }
+                                        await dialogs.ShowDialog(translator.Get("JoinQrSuccessTitle"), translator.Get("JoinQrSuccessMsg"), null, "OK");
                                         _isloading = false;
-                                        await dialogs.ShowDialog(translator.Get("SomethingWentWrongTitle"), translator.Get("SomethingWentWrongMessage"), null, "OK");
                                         return;
                                     }
-                                    await dialogs.ShowDialog(translator.Get("JoinQrSuccessTitle"), translator.Get("JoinQrSuccessMsg"), null, "OK");
-                                    _isloading = false;
-                                    return;
+                                    finally
+                                    {
+                                        _isloading = false;
+                                    }
                                 }
                                 else if (ParseExtensions.TryParseDiscountCode(scanResult.Text, out var guid))
                                 {
-                                    await Task.Run(async () =>
+                                    await MainThread.InvokeOnMainThreadAsync(async () =>
                                     {
                                         var vm = CoreInit.Container.Resolve<DiscountDetailViewModel>();
                                         // The scanner modal stays open beneath the discount page,
