@@ -149,8 +149,8 @@ namespace LayersAppV3.Core.Logic
             foreach (AnswerEntity image in images)
             {
                 // An answer whose upload already produced a Url is not uploaded again. A failed
-                // upload gives "", so it is tried again on the next pass. However, that "" is
-                // still copied into the batch sent below.
+                // upload gives "", so it is tried again on the next pass. Such an answer is kept
+                // out of the batch sent below and stays unsent.
                 if (String.IsNullOrEmpty(image.Url))
                 {
                     string url = await SendPhotoToBlobStorage(image.AnswerText, _appSettings);
@@ -159,6 +159,10 @@ namespace LayersAppV3.Core.Logic
             }
 
 
+
+            unsentAnswersEntitys.RemoveAll(c => images.Contains(c) && String.IsNullOrEmpty(c.Url));
+            if (unsentAnswersEntitys.Count == 0)
+                return;
 
             List<SelectedAnswer> unsentAnswers = new List<SelectedAnswer>();
             foreach (AnswerEntity a in unsentAnswersEntitys)
