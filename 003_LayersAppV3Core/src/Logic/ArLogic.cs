@@ -230,19 +230,18 @@ namespace LayersAppV3.Core.Logic
             };
         }
         /// <summary>
-        /// Animations are downloaded in parallel, and the result follows completion order, not
-        /// input order.
+        /// Animations are downloaded in parallel, and the result follows input order.
         /// </summary>
         private async Task<List<ArObjectAnimation>> DownloadIosAnimations(List<ArObjectAnimation> iosAnimations, string folderName)
         {
             var animations = new List<ArObjectAnimation>();
 
-            // Every task adds to the same List, which is not thread-safe; the Add calls happen in
-            // continuations that may run on different threads.
+            // Every task adds to the same List, so the Add calls, which happen in continuations
+            // that may run on different threads, are serialised with a lock.
             var tasks = iosAnimations.Select(animation => DownloadFile(animations, animation, folderName)).ToList();
             await Task.WhenAll(tasks);
 
-            return animations;
+            return iosAnimations.Where(animations.Contains).ToList();
         }
         private async Task DownloadFile(List<ArObjectAnimation> animations, ArObjectAnimation animation, string folderName)
         {
@@ -262,7 +261,10 @@ namespace LayersAppV3.Core.Logic
             // Overwrites the remote URL with the local path, or null if the download failed.
             animation.Url = path;
 
-            animations.Add(animation);
+            lock (animations)
+            {
+                animations.Add(animation);
+            }
         }
    
         /// <summary>
