@@ -223,10 +223,10 @@ namespace LayersAppV3.Core.Logic
             // layer.
             if (arObjectRequired == null && arObjectRequired2 == null) throw new LogicException(_translator.Get("InvalidArGame"), _translator.Get("InvalidArGameMessage"));
 
-            // Counts collected rows, not their Quantity; e.g. trigger 3 with 1 matching row leaves
-            // 2 needed.
+            // Sums the Quantity of collected rows; e.g. trigger 3 with one matching row of quantity
+            // 1 leaves 2 needed.
             var quantityNeeded = triggerQuanityRequiredPickupItem -
-                                 inventoryItems.Count(i => i.ArItemId == requiredObject.Id);
+                                 inventoryItems.Where(i => i.ArItemId == requiredObject.Id).Sum(i => i.Quantity);
             if (quantityNeeded <= 0)
             {
                 return requiredObject;
