@@ -98,7 +98,7 @@ namespace LayersAppV3.Core.Logic
                 {
                     LogSearchModel(layerSearchModel);
                     var response = await PerformServiceCall(() => _service.GetLayers(layerSearchModel));
-                    pagedLayers = response?.GetResult();
+                    pagedLayers = response?.GetResult() ?? new PagedLayers { Layers = new List<Layer>() };
 
                 }
                 else
