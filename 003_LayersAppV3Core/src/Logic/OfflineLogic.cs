@@ -166,8 +166,8 @@ namespace LayersAppV3.Core.Logic
 
             foreach (var newPoi in newLayer.Pois)
             {
-                // oldLayer is not null-checked here, unlike in PoisToRemove.
-                var oldPoi = oldLayer.Pois.FirstOrDefault(old => old.Id == newPoi.Id);
+                // oldLayer is null-checked here, as in PoisToRemove.
+                var oldPoi = oldLayer?.Pois?.FirstOrDefault(old => old.Id == newPoi.Id);
                 await UpdateTemplates(httpClient, newLayer, oldLayer, newPoi, oldPoi);
                 await _localDataContext.InsertOrUpdateMappedObject(EntityConversions.PoiToEntity(newPoi));
             }
