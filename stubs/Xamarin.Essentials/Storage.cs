@@ -16,6 +16,8 @@ namespace Xamarin.Essentials
 
         /// <summary>A null value removes the key.</summary>
         public static void Set(string key, string value) => _store.Set(key, value);
+
+        public static void Remove(string key) => _store.Remove(key);
     }
 
     public static class SecureStorage

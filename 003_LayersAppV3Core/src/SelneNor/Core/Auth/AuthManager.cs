@@ -7,7 +7,7 @@ using Xamarin.Essentials;
 namespace SelneNor.Core.Auth
 {
     /// <summary>
-    /// Stores login credentials in SecureStorage, mirroring email, token and user name in
+    /// Stores login credentials in SecureStorage, mirroring email and user name in
     /// Preferences.
     /// </summary>
     public class AuthManager : IAuthManager
@@ -89,7 +89,7 @@ namespace SelneNor.Core.Auth
         public async Task StoreCredentials(string email, string token, string password, string userId, string userName = null)
         {
             Preferences.Set("Email", email);
-            Preferences.Set("Token", token);
+            Preferences.Remove("Token");
 
             // A null user name keeps any previously stored name.
             if (userName != null)
