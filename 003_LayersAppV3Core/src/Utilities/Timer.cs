@@ -16,13 +16,14 @@ namespace LayersAppV3.Core.Utilities
         {
             _isActive = true;
 
-            if (_timer == null)
+            var timer = _timer;
+            if (timer == null)
             {
                 StartTimer(delay);
             }
             else
             {
-                lock (_timer)
+                lock (timer)
                 {
                     ResetTimer(delay);
                 }
@@ -64,9 +65,10 @@ namespace LayersAppV3.Core.Utilities
 
         private void TimerExpired() 
         {
-           if (_timer == null) return;
+           var timer = _timer;
+           if (timer == null) return;
             
-            lock (_timer)
+            lock (timer)
             {
                 if(_timer == null) return;
                 
