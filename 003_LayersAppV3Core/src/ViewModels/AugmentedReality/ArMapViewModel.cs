@@ -519,8 +519,9 @@ namespace LayersAppV3.Core.ViewModels.AugmentedReality
             }
             catch (Exception e)
             {
-                // When the download fails, the error is tracked and the method returns.
+                // When the download fails, the error is tracked, IsBusy is reset and the method returns.
                 Crashes.TrackError(e);
+                IsBusy = false;
 
                 return;
             }
@@ -543,7 +544,7 @@ namespace LayersAppV3.Core.ViewModels.AugmentedReality
             if (_selectedPin == pin) return;
             // _switching stays true while the previous selection is cleared. This blocks
             // PinClickedCommand and SelectPoi from starting an overlapping selection. If
-            // _selectedPin ends up null, the method returns before _switching is reset.
+            // _selectedPin ends up null, _switching is reset before the method returns.
             _switching = true;
 
             await ClearSelection();
@@ -552,7 +553,10 @@ namespace LayersAppV3.Core.ViewModels.AugmentedReality
             _selectedPin = pin ?? null;
 
             if (_selectedPin == null)
+            {
+                _switching = false;
                 return;
+            }
 
             SelectedPoi =
                 PoiBindables.FirstOrDefault(c => c.Id == _selectedPin.Tag?.ToString());
