@@ -87,10 +87,10 @@ namespace LayersAppV3.Core.ViewModels.AugmentedReality
         }
 
         /// <summary>
-        /// Runs the navigation on a worker thread so the command returns at once; a new Command is
+        /// Runs the navigation on the calling UI thread; a new Command is
         /// created on each property read.
         /// </summary>
-        public Command ExchangeCommand => new Command(async () => await Task.Run(async () => await this.OpenExchangePage()));
+        public Command ExchangeCommand => new Command(async () => await this.OpenExchangePage());
         public Func<Task> PopToRoot { get; set; }
 
         /// <summary>
@@ -100,14 +100,20 @@ namespace LayersAppV3.Core.ViewModels.AugmentedReality
         private async Task OpenExchangePage()
         {
             this.IsBusy = true;
-            // Resolved through the container so the voucher view model gets its logic and dialog
-            // dependencies injected.
-            var vm = (DiscountVoucherViewModel)CoreInit.Container.Resolve(typeof(DiscountVoucherViewModel));
-            vm.PopToRoot = this.PopToRoot;
-            vm.DiscountId = this.Discount.Id;
-            var exchangePage = ViewFactory.Instance.CreatePage(vm);
-            await this.Navigation.PushAsync(exchangePage);
-            this.IsBusy = false;
+            try
+            {
+                // Resolved through the container so the voucher view model gets its logic and dialog
+                // dependencies injected.
+                var vm = (DiscountVoucherViewModel)CoreInit.Container.Resolve(typeof(DiscountVoucherViewModel));
+                vm.PopToRoot = this.PopToRoot;
+                vm.DiscountId = this.Discount.Id;
+                var exchangePage = ViewFactory.Instance.CreatePage(vm);
+                await this.Navigation.PushAsync(exchangePage);
+            }
+            finally
+            {
+                this.IsBusy = false;
+            }
         }
 
         /// <summary>
