@@ -211,7 +211,7 @@ public class LayerDetailViewModel : BaseViewModel
         LoadMapLayerCommand = new Command(() =>
         {
             // The load is fire-and-forget on a worker thread. LoadMap moves map and navigation
-            // work onto the main thread itself, except for the AR push.
+            // work onto the main thread itself, including the AR push.
             _ = Task.Run(async () => await LoadMap());
         });
 
@@ -479,7 +479,7 @@ public class LayerDetailViewModel : BaseViewModel
     {
         // When no stop has any templates, the tour is fetched again to get them. If that fetch
         // fails, the current Layer is kept and previews are built from what it already holds.
-        if (Layer.Pois.All(p => p.Templates?.Any() != true))
+        if (Layer!.Pois?.All(p => p.Templates?.Any() != true) != false)
         {
             Layer? newLayer = null;
             try
@@ -609,7 +609,8 @@ public class LayerDetailViewModel : BaseViewModel
 
                 ArMapViewModel vm = await CoreInit.Container.ResolveAsync<ArMapViewModel>();
                 await vm.InitLayer(Layer);
-                await Navigation.PushModalAsync(await ViewFactory.Instance.CreatePageAsync(vm));
+                await MainThread.InvokeOnMainThreadAsync(async () =>
+                    await Navigation.PushModalAsync(await ViewFactory.Instance.CreatePageAsync(vm)));
                 IsBusy = false;
             }
             else if (Layer is not null)
@@ -639,6 +640,16 @@ public class LayerDetailViewModel : BaseViewModel
             };
             Crashes.TrackError(e, additionalData);
             await _dialogs.ShowDialog(e.Title, e.Message);
+        }
+        catch (Exception exception)
+        {
+            var additionalData = new Dictionary<string, string>
+            {
+                { "LayerId", Layer?.Id! }
+            };
+            Crashes.TrackError(exception, additionalData);
+            await _dialogs.ShowDialog(_translator.Get("SomethingWentWrongTitle"),
+                _translator.Get("SomethingWentWrongMessage"));
         }
 
         IsBusy = false;
