@@ -161,6 +161,10 @@ namespace LayersAppV3.Core.ViewModels
                 await _dialogs.ShowDialog(_translator.Get("SomethingWentWrongTitle"), _translator.Get("SomethingWentWrongMessage"), null, "OK");
                 Crashes.TrackError(ex);
             }
+            finally
+            {
+                MapSharedBindable.IsBusyBlock = false;
+            }
         }
 
         private async Task InitLayers(SearchModelNavigationArgument searchModel = null)
@@ -189,7 +193,7 @@ namespace LayersAppV3.Core.ViewModels
             Time = searchModel.Time;
 
             // The bindable place is copied into a plain Place model for the search control.
-            var place = new Place { Name = Place.Name, Latitude = Place.Latitude, Longitude = Place.Longitude };
+            var place = new Place { Name = Place?.Name, Latitude = Place?.Latitude ?? 0, Longitude = Place?.Longitude ?? 0 };
             SearchListControl.SetCurrentPlace(place);
 
             // Only the quick filter for games or routes is applied. Events are always excluded.
@@ -669,7 +673,8 @@ namespace LayersAppV3.Core.ViewModels
                 // A layer that has been downloaded is put at the front of the list so that it can
                 // be shown in the carousel. If the download returns null, the exception below
                 // stops the detail page from opening.
-                SearchListControl.Layers?.Insert(0, layer);
+                if (layer != null)
+                    SearchListControl.Layers?.Insert(0, layer);
             }
 
             if (layer is null) throw new LogicException("Layer does not exist");
@@ -754,7 +759,7 @@ namespace LayersAppV3.Core.ViewModels
             {
                 // When the carousel is not active, back reactivates the current layer and is
                 // consumed. When the map is showing, back switches to the list view instead.
-                MapControlModel.ActivateCurrentLayer(true).Wait();
+                MapControlModel.ActivateCurrentLayer(true).ContinueWith(t => CrashTask(t, "The ActivateCurrentLayer task was cancelled."));
                 return true;
             }
 
