@@ -93,8 +93,8 @@ namespace LayersAppV3.Core.ViewModels
         }
 
         /// <summary>
-        /// Only LogicException is caught; any other exception escapes before the final line,
-        /// leaving IsBusy stuck at true.
+        /// Only LogicException is caught; any other exception escapes, but IsBusy is still reset
+        /// to false.
         /// </summary>
         private async Task Login()
         {
@@ -120,7 +120,10 @@ namespace LayersAppV3.Core.ViewModels
                 // errors reach the user as written there.
                 await _dialogs.ShowDialog(exception.Title, exception.Message, null, "OK");
             }
-            IsBusy = false;
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         private async Task Register()
