@@ -412,9 +412,13 @@ namespace LayersAppV3.Core.ViewModels
                         {
                             ReadMessages.Add(message);
                             UnReadMessages.Remove(message);
-                            // The type changes here, so the bindable's "Id-Type" key no longer
-                            // matches its pin's Tag, which was created with NewMessage.
+                            // The type changes here, so its pin's Tag, which was created with
+                            // NewMessage, is updated to the bindable's new "Id-Type" key.
+                            var oldTag = poi.Id + "-" + poi.MessageType.ToString();
                             poi.MessageType = MessagePoiType.Read;
+                            var messagePin = Pins.FirstOrDefault(c => oldTag.Equals(c.Tag));
+                            if (messagePin != null)
+                                messagePin.Tag = poi.Id + "-" + poi.MessageType.ToString();
                         }
 
                         RefreshCallBack.Invoke(null, EventArgs.Empty);
