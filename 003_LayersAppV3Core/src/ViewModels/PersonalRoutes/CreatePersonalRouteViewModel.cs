@@ -50,6 +50,7 @@ namespace LayersAppV3.Core.ViewModels.PersonalRoutes
         private bool _chooseMode;
         private RouteType _routeType = RouteType.Electrical;
         private RouteStatus _routeStatus;
+        private bool _lastWaypointAdded;
         /// <summary>
         /// The map style and type are read again on resume, so changes made to the settings while
         /// the app was in the background are applied.
@@ -170,6 +171,7 @@ namespace LayersAppV3.Core.ViewModels.PersonalRoutes
                     // EmptyWaypoint is kept as the inverse of "any waypoint chosen" for the view.
                     EmptyWaypoint = !Waypoints.Any();
 
+                    _lastWaypointAdded = true;
                     GenerateRoute();
                 }
                 catch(Exception)
@@ -284,6 +286,8 @@ namespace LayersAppV3.Core.ViewModels.PersonalRoutes
         private async Task GenerateRoute()
         {
             SetRouteStatus();
+            var removeLastOnFailure = _lastWaypointAdded;
+            _lastWaypointAdded = false;
 
             try
             {
@@ -362,7 +366,7 @@ namespace LayersAppV3.Core.ViewModels.PersonalRoutes
                 // the last route that worked. The new last point's pin is then shown as selected
                 // again.
                 Crashes.TrackError(ex);
-                var waypoint = Waypoints.LastOrDefault();
+                var waypoint = removeLastOnFailure ? Waypoints.LastOrDefault() : null;
                 if(waypoint != null)
                     Waypoints.Remove(waypoint);
 
@@ -382,7 +386,7 @@ namespace LayersAppV3.Core.ViewModels.PersonalRoutes
             catch(Exception ex)
             {
                 Crashes.TrackError(ex);
-                var waypoint = Waypoints.LastOrDefault();
+                var waypoint = removeLastOnFailure ? Waypoints.LastOrDefault() : null;
                 if(waypoint != null)
                     Waypoints.Remove(waypoint);
 
@@ -575,6 +579,8 @@ namespace LayersAppV3.Core.ViewModels.PersonalRoutes
 
             IsBusy = true;
 
+            try
+            {
             // SetWaypoints clears every pin, so the chosen route points are put back afterwards. A
             // point outside the newly loaded area gets a fresh pin, and every route point is shown
             // as selected.
@@ -602,7 +608,11 @@ namespace LayersAppV3.Core.ViewModels.PersonalRoutes
                 }
             }
 
-            IsBusy = false;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         private async Task<Position> CurrentGPSLocation()
