@@ -132,26 +132,33 @@ namespace LayersAppV3.Core.ViewModels
 
         private async Task TextChanged()
         {
-            // The filter runs on a worker thread and sets bound properties from there.
+            // The filter runs on a worker thread; bound properties are set on the main thread,
+            // and only while the search text is still the one that was filtered.
+            var searchText = PlaceSearchText;
             await Task.Run(() =>
             {
                 var filteredPlaceList = new ObservableRangeCollection<Place>();
 
                 // An empty search hides the list by opacity but restores the full set behind it.
-                if (string.IsNullOrEmpty(PlaceSearchText))
+                if (string.IsNullOrEmpty(searchText))
                 {
-                    CollectionViewOpacity = 0;
-                    PlaceNames = new ObservableRangeCollection<Place>(_allPlaces);
+                    filteredPlaceList = new ObservableRangeCollection<Place>(_allPlaces);
                 }
                 else
                 {
-                    CollectionViewOpacity = 1;
                     // Matches are case-insensitive substrings, ranked by where the match starts;
                     // for "ber", "Bern" sorts before "Hamburg".
-                    filteredPlaceList.AddRange(_allPlaces.Where(p => p.Name.ToLower().Contains(PlaceSearchText.ToLower()))
-                        .OrderBy(p => p.Name.IndexOf(PlaceSearchText, StringComparison.OrdinalIgnoreCase)));
-                    PlaceNames = filteredPlaceList;
+                    filteredPlaceList.AddRange(_allPlaces.Where(p => p.Name.ToLower().Contains(searchText.ToLower()))
+                        .OrderBy(p => p.Name.IndexOf(searchText, StringComparison.OrdinalIgnoreCase)));
                 }
+
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (searchText != PlaceSearchText)
+                        return;
+                    CollectionViewOpacity = string.IsNullOrEmpty(searchText) ? 0 : 1;
+                    PlaceNames = filteredPlaceList;
+                });
             });
         }
 
