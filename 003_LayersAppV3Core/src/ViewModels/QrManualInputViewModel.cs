@@ -74,7 +74,7 @@ namespace LayersAppV3.Core.ViewModels
                 IsBusy = false;
                 return;
             }
-            await Navigation.PopModalAsync();
+            await MainThread.InvokeOnMainThreadAsync(async () => await Navigation.PopModalAsync());
             IsBusy = false;
         }
 
