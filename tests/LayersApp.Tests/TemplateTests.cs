@@ -151,6 +151,16 @@ namespace LayersApp.Tests
             phone.Do("tap \"ReportButton\"");
             phone.Do("answer Incorrect");
             var report = (ReportViewModel)Application.Current.MainPage.Navigation.ModalStack.Last().BindingContext;
+            try
+            {
+                TestPhone.StopService();
+                phone.Do("tap \"Send\"");
+                phone.Do("answer OK");
+            }
+            finally
+            {
+                TestPhone.StartService();
+            }
             phone.Do("tap \"Switch\"");
             phone.Do("tap \"Send\"");
             Assert.DoesNotContain("ReportPage", phone.Screen);

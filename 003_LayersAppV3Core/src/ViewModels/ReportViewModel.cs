@@ -66,6 +66,7 @@ namespace LayersAppV3.Core.ViewModels
             try
             {
                 // The backing field is read, which matches the bound Anonymous property.
+                ReportDto.Email = null;
                 if (!_anonymous)
                     ReportDto.Email = await _authManager.GetEmailAsync();
                 await _reportLogic.SendReport(ReportDto);
