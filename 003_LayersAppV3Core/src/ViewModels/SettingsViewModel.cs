@@ -264,7 +264,7 @@ namespace LayersAppV3.Core.ViewModels
         private async Task LocationAlwaysTapped()
         {
             //dirty
-            skipLocationAlwaysTrigger = false;
+            skipLocationAlwaysTrigger = true;
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
                 bool result;
