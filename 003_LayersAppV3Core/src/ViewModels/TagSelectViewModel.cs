@@ -52,8 +52,8 @@ namespace LayersAppV3.Core.ViewModels
             _layersLogic = layersLogic;
             ResetCommand = new DelegateCommand(ResetTags);
             DoneCommand = new DelegateCommand(Done);
-            // The filter runs on a background task instead of in the property setter.
-            SearchTextChangedCommand = new Command(async () => await Task.Run(UpdateList));
+            // The filter runs from this command instead of in the property setter.
+            SearchTextChangedCommand = new Command(UpdateList);
             ClearTextCommand = new DelegateCommand(ClearSearchText);
         }
 
@@ -96,7 +96,7 @@ namespace LayersAppV3.Core.ViewModels
 
         private void SetAllTags(bool selected)
         {
-            foreach (var tag in DisplayTagList)
+            foreach (var tag in AllTagList)
             {
                 tag.Selected = selected;
             }
