@@ -122,6 +122,9 @@ namespace LayersApp.Tests
                 var contact = (ContactTemplateViewModel)Phone.Screen.Shown.Last().BindingContext;
                 Assert.Equal(new[] { "knmi-verhaal.mp3", "knmi-1.png", "knmi-2.png", "knmi-film.mp4", "museum.png" }.Select(f => Path.Combine(LayerFolder, "127.0.0.1_5080_media_" + f)),
                     audio.Images.Select(i => i.Url.UrlString).Prepend(audio.Audio).Append(video.Video).Append(contact.Image));
+                phone.Do("back");
+                phone.Do($"tap {phone.NumberAfter("KNMI")}");
+                Assert.Equal(Path.Combine(LayerFolder, "127.0.0.1_5080_media_knmi-verhaal.mp3"), ((AudioTemplateViewModel)Phone.Screen.Shown.Last().BindingContext).Audio);
             }
             finally
             {
