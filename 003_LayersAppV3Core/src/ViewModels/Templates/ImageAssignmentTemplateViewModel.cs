@@ -206,7 +206,7 @@ namespace LayersAppV3.Core.ViewModels.Templates
         }
 
         /// <summary>
-        /// Never set to true in this class, so every submit saves a new answer.
+        /// Set once an answer is being saved or has been restored, so later submits save nothing new.
         /// </summary>
         private bool allreadySubmitted = false;
 
@@ -262,9 +262,10 @@ namespace LayersAppV3.Core.ViewModels.Templates
                 {
                     if (r.Result != null)
                     {
-                        // Fire-and-forget: InitAsync can finish before the restored state is set,
-                        // and errors are only reported.
-                        Task.Run(async () =>
+                        allreadySubmitted = true;
+                        // Fire-and-forget on the main thread: InitAsync can finish before the
+                        // restored state is set, and errors are only reported.
+                        Device.BeginInvokeOnMainThread(async () =>
                         {
                             try
                             {
@@ -342,18 +343,18 @@ namespace LayersAppV3.Core.ViewModels.Templates
                 {
                     AnswerFeedbackText = _translator.Get("TheAnswerIsCorrect");
                     AnswerSubmitted = true;
-                    // The photo is uploaded before the answer is saved; the returned URL is stored
-                    // with the answer.
-                    var url = await answerLogic.SendPhotoToBlobStorage(ChosenPhoto.Name, _appSettings);
-
                     CorrectAnswer = true;
                     if (!allreadySubmitted)
                     {
+                        allreadySubmitted = true;
+                        // The photo is uploaded before the answer is saved; the returned URL is stored
+                        // with the answer.
+                        var url = await answerLogic.SendPhotoToBlobStorage(ChosenPhoto.Name, _appSettings);
 
                         Animation = "RocketHappyPng.json";
 
                         PlayAnimation = true;
-                        // Each submission stores a new answer with a fresh id.
+                        // The first submission stores its answer with a fresh id.
                         await answerLogic.SaveAnswer(
                             GetTemplateValue(TemplateField.Id), Guid.NewGuid().ToString(), true,
                             pointsForAnswer,
@@ -368,7 +369,7 @@ namespace LayersAppV3.Core.ViewModels.Templates
 
                     if (!allreadySubmitted)
                     {
-
+                        allreadySubmitted = true;
                         Animation = "RocketSadPng.json";
 
                         PlayAnimation = true;
@@ -381,6 +382,7 @@ namespace LayersAppV3.Core.ViewModels.Templates
             }
             catch (Exception ex)
             {
+                allreadySubmitted = false;
                 Crashes.TrackError(ex);
             }
         }
