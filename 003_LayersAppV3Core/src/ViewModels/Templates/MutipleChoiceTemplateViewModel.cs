@@ -209,8 +209,8 @@ namespace LayersAppV3.Core.ViewModels.Templates
             if (Answers.Count > 0)
             {
                 // This continuation is not awaited, so InitAsync can return before a saved answer
-                // is restored; the continuation may also run off the UI thread.
-                _answerLogic.GetCurrentAnswer(Answers[0].QuestionId.ToString(),_appSettings.GameCode).ContinueWith(r => 
+                // is restored; its work is posted to the UI thread.
+                _answerLogic.GetCurrentAnswer(Answers[0].QuestionId.ToString(),_appSettings.GameCode).ContinueWith(r => Device.BeginInvokeOnMainThread(async () =>
                 {
                      if(r.Result!=null)
                        {
@@ -221,9 +221,9 @@ namespace LayersAppV3.Core.ViewModels.Templates
                         _allreadySubmitted = true;
                         // Passing true replays the scoring only for display; _allreadySubmitted
                         // stops a second save.
-                        SubmitAnswer(true).Wait();
+                        await SubmitAnswer(true);
                         }
-                });
+                }));
             }
 
         }
