@@ -194,11 +194,13 @@ namespace LayersAppV3.Core.ViewModels.Templates
                 {
                     var localAnswers = JsonConvert.DeserializeObject<List<AnswerBindableObject>>(record.Content);
                     // Only the first answer is used as the expected answer text.
-                    if (localAnswers != null)
+                    if (localAnswers != null && localAnswers.Count > 0)
+                    {
                         AnswerToQuestion = localAnswers[0].Text;
-                    // The first answer also becomes the selection, whose question id is used for
-                    // the lookup and for saving.
-                    SelectedAnswer = localAnswers[0];
+                        // The first answer also becomes the selection, whose question id is used for
+                        // the lookup and for saving.
+                        SelectedAnswer = localAnswers[0];
+                    }
                 }
                 else if (record.Field == TemplateField.Media)
                 {
@@ -214,27 +216,25 @@ namespace LayersAppV3.Core.ViewModels.Templates
             HasImages = Images.Count > 0;
             HeightOfGrid = HasImages ? 350 : 44;
 
-            // Needs SelectedAnswer from an answers record; without one this dereferences null.
-            await _answerLogic.GetCurrentAnswer(SelectedAnswer.QuestionId.ToString(),_appSettings.GameCode).ContinueWith(r => 
+            // Needs SelectedAnswer from an answers record; without one the lookup is skipped.
+            if (SelectedAnswer == null)
+                return;
+            var currentAnswer = await _answerLogic.GetCurrentAnswer(SelectedAnswer.QuestionId.ToString(),_appSettings.GameCode);
+            if(currentAnswer!=null)
             {
-                if(r.Result!=null)
-                {
-                    // Replaces the selection with a fresh object before scoring, so the restored
-                    // state is set on that object and not on the loaded answer.
-                    SelectedAnswer = new AnswerBindableObject();
-                    GivenAnswer = r.Result.AnswerText;
-                    _allreadySubmitted = true;
-                    // Scoring is started in the background and not awaited; AnswerSubmitted is set
-                    // right after regardless of when it finishes.
-                    Task.Run(async ()=> { await SubmitAnswer(true); });
-                    AnswerSubmitted = true;
-                }
-                else
-                { 
-                    AnswerSubmitted = false;
-                }
-
-            });
+                // Replaces the selection with a fresh object before scoring, so the restored
+                // state is set on that object and not on the loaded answer.
+                SelectedAnswer = new AnswerBindableObject();
+                GivenAnswer = currentAnswer.AnswerText;
+                _allreadySubmitted = true;
+                // Scoring is awaited; AnswerSubmitted is set once it finishes.
+                await SubmitAnswer(true);
+                AnswerSubmitted = true;
+            }
+            else
+            { 
+                AnswerSubmitted = false;
+            }
         }
 
         /// <summary>
