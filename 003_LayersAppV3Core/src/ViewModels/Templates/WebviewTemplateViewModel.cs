@@ -19,9 +19,9 @@ namespace LayersAppV3.Core.ViewModels.Templates
 
                 return result ? url : "";
             }
-            // The setter writes to the Video field, so a value that is set is not read back by
+            // The setter writes to the Url field, so a value that is set is read back by
             // this getter.
-            set => SetTemplateValue(value, TemplateField.Video); 
+            set => SetTemplateValue(value, TemplateField.Url); 
         }
     }
 }
