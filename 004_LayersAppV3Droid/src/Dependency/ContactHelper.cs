@@ -40,9 +40,8 @@ namespace LayersAppV3.Droid.Dependency
 
             if (requestCode == RequestCodes.ContactPicker)
             {
-                // With null data the callback is not invoked at all.
-                if (data != null)
-                    _callback(GetContactFromUri(data.Data));
+                // With null data the callback receives null.
+                _callback(data != null ? GetContactFromUri(data.Data) : null);
             }
         }
 
