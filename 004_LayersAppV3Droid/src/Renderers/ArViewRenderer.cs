@@ -119,6 +119,7 @@ namespace LayersAppV3.Droid.Renderers
 				foreach (var templateRenderableKey in renderablesToSpawn) {
 					RandomSpawn(templateRenderableKey.Value);
 				}
+				_modelPlaced = false;
 
 				// Placement is marked complete only when every key has been spawned; RandomSpawn
 				// can return early without spawning, which leaves the rest for a later frame.
@@ -282,9 +283,9 @@ namespace LayersAppV3.Droid.Renderers
 							activity,
 							Android.Net.Uri.Parse(arObject.FilePathObject))
 						.Build(renderable => {
-							// Dictionary.Add throws if the key is already present, for example
+							// The indexer replaces a renderable already present, for example
 							// when the scene is set again before old renderables were removed.
-							_aRenderables.Add(arObject.TemplateId, renderable);
+							_aRenderables[arObject.TemplateId] = renderable;
 						});
 				}
 			}
@@ -298,6 +299,9 @@ namespace LayersAppV3.Droid.Renderers
 			// OnUpdate clears or keeps it depending on whether all keys were spawned.
 			_modelPlaced = true;
 			var planesSortedByUpwardFacing = _allPlanes.Where(c => (c.GetType() == Plane.Type.HorizontalUpwardFacing) && ((c.ExtentX * c.ExtentZ) > 2)).ToList();
+			if (!planesSortedByUpwardFacing.Any()) {
+				return;
+			}
 			Random random = new Random();
 			// Random.Next with the list count picks a valid index only when the list is non-empty;
 			// the filter matches the one OnUpdate used, apart from the upward-facing condition.
