@@ -21,6 +21,13 @@ namespace LayersDTO
         public ResponseMessage(ResponseMessage<System.Collections.Generic.IEnumerable<Layer>> result)
         {
             this.result = result;
+            if (result != null)
+            {
+                Result = result.Result as T;
+                Title = result.Title;
+                Message = result.Message;
+                StatusCode = result.StatusCode;
+            }
         }
 
         /// <summary>
