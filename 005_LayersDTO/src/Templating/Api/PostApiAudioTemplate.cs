@@ -55,7 +55,7 @@ namespace LayersDTO.Templating.Api
         private static bool IsValidBlobUrl(string url)
         {
             if (url == null) return true;
-            var reg = new Regex(@"layersstorage.*.blob.core.windows.net\/layers.*\/.*\..*");
+            var reg = new Regex(@"^(https?:\/\/)?layersstorage[a-z0-9]*\.blob\.core\.windows\.net\/layers[^\/]*\/.*\..*$");
             return reg.Matches(url).Count > 0;
         }
     }
