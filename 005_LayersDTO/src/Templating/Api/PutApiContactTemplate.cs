@@ -38,7 +38,7 @@ namespace LayersDTO.Templating.Api
 
         private bool IsValidBlobUrl()
         {
-            var reg = new Regex(@"layersstorage.*.blob.core.windows.net\/layers.*\/.*\..*");
+            var reg = new Regex(@"^https?:\/\/layersstorage[a-zA-Z0-9]*\.blob\.core\.windows\.net\/layers.*\/.*\..*$");
             return reg.Matches(ImageUrl).Count > 0;
         }
     }
