@@ -42,7 +42,7 @@ namespace LayersDTO.Templating.Api
 
         private bool IsValidBlobUrl(string url)
         {
-            var reg = new Regex(@"layersstorage.*.blob.core.windows.net\/layers.*\/.*\..*");
+            var reg = new Regex(@"^https?:\/\/layersstorage[^\/.:@?#]*\.blob\.core\.windows\.net\/layers[^\/]*\/.*\..*$");
             return reg.Matches(url).Count > 0;
         }
     }
