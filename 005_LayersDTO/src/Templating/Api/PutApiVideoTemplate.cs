@@ -47,7 +47,7 @@ namespace LayersDTO.Templating.Api
 
         private bool IsValidBlobUrl()
         {
-            var reg = new Regex(@"layersstorage.*.blob.core.windows.net\/layers.*\/.*\..*");
+            var reg = new Regex(@"^https?:\/\/layersstorage[^\/@?#]*\.blob\.core\.windows\.net\/layers.*\/.*\..*");
             return reg.Matches(VideoUrl).Count > 0;
         }
     }
