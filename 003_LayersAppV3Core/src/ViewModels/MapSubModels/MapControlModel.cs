@@ -651,9 +651,12 @@ namespace LayersAppV3.Core.ViewModels.MapSubModels
 
             _selectedPin = pin;
 
-            // Returning here leaves _switching true until a later selection with a non-null pin
-            // resets it.
-            if (_selectedPin == null) return;
+            // A null pin clears the selection; _switching is reset before returning.
+            if (_selectedPin == null)
+            {
+                _switching = false;
+                return;
+            }
             SelectedPoi = PoiBindables.FirstOrDefault(c => c.Id == _selectedPin.Tag?.ToString());
             _switching = false;
             if (SelectedPoi == null) return;
