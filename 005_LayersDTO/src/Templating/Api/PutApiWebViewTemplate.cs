@@ -47,8 +47,14 @@ namespace LayersDTO.Templating.Api
             {
                 while (true)
                 {
-                    if (!HasPublicAddresses(uri)) return false;
-                    var request = (HttpWebRequest)WebRequest.Create(uri);
+                    var address = ResolvePublicAddress(uri);
+                    if (address == null) return false;
+                    var target = new UriBuilder(uri)
+                    {
+                        Host = address.AddressFamily == AddressFamily.InterNetworkV6 ? "[" + address + "]" : address.ToString()
+                    }.Uri;
+                    var request = (HttpWebRequest)WebRequest.Create(target);
+                    request.Host = uri.HostNameType == UriHostNameType.Dns ? uri.IdnHost + (uri.IsDefaultPort ? "" : ":" + uri.Port) : uri.Authority;
                     request.Timeout = 15000;
                     request.Method = "HEAD";
                     request.AllowAutoRedirect = false;
@@ -79,7 +85,7 @@ namespace LayersDTO.Templating.Api
             }
         }
 
-        private static bool HasPublicAddresses(Uri uri)
+        private static IPAddress ResolvePublicAddress(Uri uri)
         {
             IPAddress[] addresses;
             try
@@ -88,20 +94,20 @@ namespace LayersDTO.Templating.Api
             }
             catch (SocketException)
             {
-                return false;
+                return null;
             }
             catch (ArgumentException)
             {
-                return false;
+                return null;
             }
 
-            if (addresses.Length == 0) return false;
+            if (addresses.Length == 0) return null;
             foreach (var address in addresses)
             {
-                if (!IsPublicAddress(address)) return false;
+                if (!IsPublicAddress(address)) return null;
             }
 
-            return true;
+            return addresses[0];
         }
 
         private static bool IsPublicAddress(IPAddress address)
