@@ -13,7 +13,7 @@ namespace LayersAppV3.Views.Map {
         
         private double latestVerticalMeasure;
         
-        private double correctedNullPointerVertialOffset;
+        private double offsetAtLastReset;
         
         private int currentPage;
         
@@ -74,7 +74,7 @@ namespace LayersAppV3.Views.Map {
             MessagingCenter.Subscribe(this, "ResetPageLayersListAndroid", async (LayerSearchListControlModel model) => {
                 // Records the scroll offset at reset time so later offsets are measured from this
                 // point; CollectionViewScrolled subtracts it.
-                correctedNullPointerVertialOffset = latestVerticalMeasure;
+                offsetAtLastReset = latestVerticalMeasure;
                 currentPage = 0;
             } );
             MessagingCenter.Subscribe(this, "ScrollPageLayersListAndroid", async (LayersViewModel model, int index) => {
@@ -98,7 +98,7 @@ namespace LayersAppV3.Views.Map {
                 // reset and by 50 per page counted in currentPage, so after a reset the
                 // surrounding screen sees a value near zero. Example: offset 1200, saved 1000,
                 // page 2 gives 1200 - 1000 - 100 = 100.
-                CollectionViewYOffset = e.VerticalOffset - correctedNullPointerVertialOffset - currentPage * 50;
+                CollectionViewYOffset = e.VerticalOffset - offsetAtLastReset - currentPage * 50;
             }
             else
                 CollectionViewYOffset = e.VerticalOffset;
