@@ -12,17 +12,17 @@ namespace LayersAppV3.Controls
         public int MaxCharLength { get; set; }
         private void OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            var oldNumDec = sender as XfxEntry;
+            var entry = sender as XfxEntry;
             // A value of zero or less disables the limit.
             if (MaxCharLength > 0)
             {
-                if (oldNumDec.Text != null && oldNumDec.Text.Length > MaxCharLength)
+                if (entry.Text != null && entry.Text.Length > MaxCharLength)
                 {
-                    string overrideText = oldNumDec.Text;
+                    string overrideText = entry.Text;
                     // Drops the last character. Setting Text raises this handler again, so 13
                     // characters against a limit of 10 get trimmed three times.
-                    var trimedText = overrideText.Remove(overrideText.Length - 1);
-                    oldNumDec.Text = trimedText;
+                    var trimmedText = overrideText.Remove(overrideText.Length - 1);
+                    entry.Text = trimmedText;
                     return;
                 }
             }
