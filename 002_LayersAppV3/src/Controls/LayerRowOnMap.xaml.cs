@@ -31,9 +31,9 @@ namespace LayersAppV3.Controls
             try
             {
 
-                var robot = (LayerRowOnMap)bindable;
+                var row = (LayerRowOnMap)bindable;
                 var newCommand = (ICommand)newValue;
-                robot.ApplyOpenLayerDetailCommand(newCommand);
+                row.ApplyOpenLayerDetailCommand(newCommand);
 
             }
             catch (System.Exception ex)
@@ -56,9 +56,9 @@ namespace LayersAppV3.Controls
         {
             // Cast failures are reported here rather than thrown, as for the detail command.
             try{
-            var robot = (LayerRowOnMap)bindable;
+            var row = (LayerRowOnMap)bindable;
             var newCommand = (ICommand)newValue;
-            robot.ApplyOpenLayerCommand(newCommand);
+            row.ApplyOpenLayerCommand(newCommand);
 
             }
             catch (System.Exception ex)
