@@ -41,7 +41,7 @@ namespace LayersAppV3.Controls
             var layerDetailFrame = bindable as LayerDetailFrame;
             var value = (int)newValue;
 
-            var preffix = value.ToString();
+            var amount = value.ToString();
             var unit = "m";
 
             // Below 1000 the value shows as whole metres, and negatives stay in metres. From 1000
@@ -50,11 +50,11 @@ namespace LayersAppV3.Controls
             if (value >= 1000)
             {
                 // ToString uses the current culture, so the decimal separator may be a comma.
-                preffix = Math.Round(value / 1000.0, 2).ToString();
+                amount = Math.Round(value / 1000.0, 2).ToString();
                 unit = "km";
             }
 
-            layerDetailFrame.DistanceText.Text = preffix + " " + unit;
+            layerDetailFrame.DistanceText.Text = amount + " " + unit;
         }
 
         public static readonly BindableProperty DurationProperty =
