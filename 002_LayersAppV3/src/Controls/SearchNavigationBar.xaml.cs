@@ -242,8 +242,8 @@ namespace LayersAppV3.Controls
                     throw new ArgumentOutOfRangeException();
             }
             var bitmap = DrawSvg(path, strokeColor, fillColor);
-            var canvas = SkiaSharp.SKImage.FromBitmap(bitmap);
-            var data = canvas.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100);
+            var image = SkiaSharp.SKImage.FromBitmap(bitmap);
+            var data = image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100);
             return data.AsStream();
         }
         
