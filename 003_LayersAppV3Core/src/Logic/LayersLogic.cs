@@ -113,7 +113,7 @@ namespace LayersAppV3.Core.Logic
                 }
 
                 //filtering function to get rid of this certain layer
-                pagedLayers.Layers = pagedLayers.Layers?.Where(n => n.Id != "D68A4FCC-3F2C-4816-9DFF-F655169C92CA")
+                pagedLayers.Layers = pagedLayers.Layers?.Where(n => n.Id != SharedConstants.AdminLayerId)
                     .ToList();
                 // Placeholders are applied to each layer in place. The ToList copy only provides
                 // ForEach.
