@@ -21,7 +21,7 @@ namespace LayersAppV3.Core.Config
                 var ns = typeof(AppSettingsManager).Namespace;
                 // Returns null when the resource is missing; the StreamReader then throws, and
                 // that exception is caught below.
-                var stream = assembly.GetManifestResourceStream(ns + ".appsettings.json");
+                var stream = assembly.GetManifestResourceStream(ns + "." + FileName);
                 using (System.IO.StreamReader r = new System.IO.StreamReader(stream))
                 {
                     var json = r.ReadToEnd();
