@@ -92,7 +92,7 @@ namespace LayersAppV3.Core.ViewModels
             Task.Run(_offlineLogic.UpdateLocalLayers).ContinueWith(t => CrashTask(t, "The Sync layers task was killed for unknown reasons."));
             Task.Run(_answerLogic.SendUnsentAnswers).ContinueWith(t => CrashTask(t, "The sendUnsentAnswers task was killed for unknown reasons."));
             
-            // We retrieve all layers. See issue #2195.
+            // We retrieve all layers.
             LayerSearchModel.Range = 999999;
             
             _dialogs = dialogs;
