@@ -363,7 +363,7 @@ namespace LayersAppV3.Core.ViewModels
                     // personal message icon. The same branch exists in SelectPin.
                     if (Device.RuntimePlatform.Equals("Android"))
                     {
-                       _selectedPin.Icon = BitmapDescriptorFactory.FromView(ViewFactory.Instance.CreateView(new PoiViewViewModel((PoiAndLayerCategory)99, false)));
+                       _selectedPin.Icon = BitmapDescriptorFactory.FromView(ViewFactory.Instance.CreateView(new PoiViewViewModel(PoiAndLayerCategory._99_user_crossing, false)));
                     }
                     else
                     {
@@ -517,7 +517,7 @@ namespace LayersAppV3.Core.ViewModels
 
                 if (Device.RuntimePlatform.Equals("Android"))
                 {
-                   pin.Icon = BitmapDescriptorFactory.FromView(ViewFactory.Instance.CreateView(new PoiViewViewModel((PoiAndLayerCategory)99, true)));
+                   pin.Icon = BitmapDescriptorFactory.FromView(ViewFactory.Instance.CreateView(new PoiViewViewModel(PoiAndLayerCategory._99_user_crossing, true)));
                 }
                 else
                 {
