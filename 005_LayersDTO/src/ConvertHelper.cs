@@ -12,8 +12,7 @@ namespace LayersDTO
         {
             try
             {
-                int size2 = size;
-                float result = size2 / 1048576f;
+                float result = size / 1048576f;
                 return result.ToString("0.00") + " MB";
             }
             catch
