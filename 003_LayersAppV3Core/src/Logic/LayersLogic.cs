@@ -169,7 +169,7 @@ namespace LayersAppV3.Core.Logic
 
                 //if a file is not downloaded yet it's url will not be set correctly
                 if (await l.IsOffline())
-                    l.ImageUrl = l.ImageUrl = DependencyService.Get<ISaveAndLoad>().LoadFile(l.ImageUrl.ConvertUrl(), l.Id);
+                    l.ImageUrl = DependencyService.Get<ISaveAndLoad>().LoadFile(l.ImageUrl.ConvertUrl(), l.Id);
                 localLayers.Add(l);
             }
 
