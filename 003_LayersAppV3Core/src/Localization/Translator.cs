@@ -31,9 +31,7 @@ namespace LayersAppV3.Core.Localization
             var temp = new ResourceManager(ResourceId,
                 typeof(TranslateExtension).GetTypeInfo().Assembly);
 
-            string retorno = temp.GetString(key, ci);
-
-            return retorno;
+            return temp.GetString(key, ci);
         }
     }
 }
