@@ -1,4 +1,4 @@
-// Stand-in for the phone's platform services (on Android, the DependencyService classes of 004_LayersAppV3Droid and
+// Stand-in for the phone's platform services (on Android, the DependencyService classes of LayersAppV3.Droid and
 // of MainActivity): each does its job on this machine: files in the app's data folder, popups shown as the top screen,
 // vibrations, orientation and settings printed as a line.
 using System;
