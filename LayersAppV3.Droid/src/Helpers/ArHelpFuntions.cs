@@ -40,17 +40,17 @@ namespace LayersAppV3.Droid.Helpers
             var maxPoint = new Xamarin.Forms.Point(theCenterPose.Tx() + extentX, theCenterPose.Tz() + extentZ);
 
             var newX = GetRandomCoordinate(minPoint.X, maxPoint.X);
-            var newY = GetRandomCoordinate(minPoint.Y, maxPoint.Y);
+            var newZ = GetRandomCoordinate(minPoint.Y, maxPoint.Y);
 
             var posArray = new List<float>
             {
                 (float) newX,
                 theCenterPose.Ty(),
-                (float) newY
+                (float) newZ
             };
 
-            var defaulPose = new Pose(posArray.ToArray(), theCenterPose.GetRotationQuaternion());
-            var anchor = plane.CreateAnchor(defaulPose);
+            var randomPose = new Pose(posArray.ToArray(), theCenterPose.GetRotationQuaternion());
+            var anchor = plane.CreateAnchor(randomPose);
             var anchorNode = new AnchorNode(anchor);
             return anchorNode;
         }
