@@ -13,7 +13,7 @@ namespace LayersApp.Tests
     {
         const string Key = "52.1095 5.184", Chest = "52.1085 5.188";
 
-        internal static string T(string key) => CoreInit.Container.Resolve<ITranslator>().Get(key);
+        internal static string Text(string key) => CoreInit.Container.Resolve<ITranslator>().Get(key);
 
         /// <summary>A fresh phone (and web service) on the AR game's map, opened from the games list; signed in first if asked.</summary>
         internal static TestPhone OpenArGame(bool signIn = false)
@@ -91,15 +91,15 @@ namespace LayersApp.Tests
             OpenPoi(phone, "De schatkist", Chest);
             var screen = phone.Do("tap \"chest.glb\""); // without the key the chest stays shut
             Assert.Contains("'Sleutel' x1", screen);
-            Assert.Contains(T("ArRequiredItemItsNotHere"), screen);
+            Assert.Contains(Text("ArRequiredItemItsNotHere"), screen);
             Assert.Contains("ArObject \"chest.glb\"", screen);
-            Assert.Contains("== ArMapPage", phone.Do("tap \"" + T("ArRequiredItemBackToMap") + "\""));
+            Assert.Contains("== ArMapPage", phone.Do("tap \"" + Text("ArRequiredItemBackToMap") + "\""));
 
             OpenPoi(phone, "De sleutel", Key);
             phone.Do("tap \"key.glb\"");
             OpenPoi(phone, "De sleutel", Key);
             screen = phone.Do("tap \"key.glb\""); // a pickup is collected once
-            Assert.Contains("-- Alert \"" + T("ArItemFound") + "\"", screen);
+            Assert.Contains("-- Alert \"" + Text("ArItemFound") + "\"", screen);
             phone.Do("answer ok");
             phone.Do("back");
             Assert.Contains("Item InventoryItemRow \"1X | Sleutel\"", phone.Do("tap \"image inventory\""));
@@ -170,7 +170,7 @@ namespace LayersApp.Tests
                 Phone.SystemInfo.Support = ARSupport.NotInstalled;
                 phone.Do("resume"); // the app asks the phone again
                 var screen = phone.Do("tap \"Use AR Schatzoeken\"");
-                Assert.Contains(T("ARNotInstalledAndroid"), screen);
+                Assert.Contains(Text("ARNotInstalledAndroid"), screen);
                 Assert.DoesNotContain("ArMapPage", phone.Do("answer ok"));
             }
             finally
@@ -188,11 +188,11 @@ namespace LayersApp.Tests
             Assert.Contains("== ScreenshotPreviewPage", screen);
 
             Xamarin.Essentials.Share.Requests.Clear();
-            phone.Do("tap \"" + T("SharePicture") + "\"");
+            phone.Do("tap \"" + Text("SharePicture") + "\"");
             var shared = Assert.IsType<Xamarin.Essentials.ShareFileRequest>(Xamarin.Essentials.Share.Requests.Single());
             Assert.True(File.Exists(shared.File.FullPath));
 
-            screen = phone.Do("tap \"" + T("SavePicture") + "\"");
+            screen = phone.Do("tap \"" + Text("SavePicture") + "\"");
             var gallery = Path.Combine(Phone.PlatformServices.DataFolder, "Gallery", "Screenshots");
             var saved = Assert.Single(Directory.GetFiles(gallery));
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(saved).Take(4));

@@ -51,21 +51,21 @@ namespace LayersApp.Tests
             int before;
             lock (Microsoft.AppCenter.Crashes.Crashes.Errors) before = Microsoft.AppCenter.Crashes.Crashes.Errors.Count;
             var exchange = phone.Do("link https://layers.example/share/discount/" + HalfPriceEntry);
-            Assert.Contains(ArTests.T("NotLoggedIn"), exchange);
+            Assert.Contains(ArTests.Text("NotLoggedIn"), exchange);
             phone.Do("answer ok");
             phone.Do("back");
 
             phone.Do("tap \"Games\"");
             ArTests.SignIn(phone);
             var screen = phone.Do("link https://layers.example/share/discount/" + HalfPriceEntry);
-            Assert.Contains("-- Alert \"" + ArTests.T("CannotUseDiscount") + "\"", screen);
-            Assert.Contains(ArTests.T("DiscountRequirementsNotMet"), screen); // 402: no coins yet
+            Assert.Contains("-- Alert \"" + ArTests.Text("CannotUseDiscount") + "\"", screen);
+            Assert.Contains(ArTests.Text("DiscountRequirementsNotMet"), screen); // 402: no coins yet
             phone.Do("answer ok");
             lock (Microsoft.AppCenter.Crashes.Crashes.Errors) // the page stays, with no requirements shown
                 Assert.DoesNotContain(Microsoft.AppCenter.Crashes.Crashes.Errors.Skip(before), e => e.Error is NullReferenceException);
             phone.Do("back");
             screen = phone.Do("link https://layers.example/share/discount/" + Guid.NewGuid());
-            Assert.Contains(ArTests.T("DiscountDoesNotExist"), screen); // 410
+            Assert.Contains(ArTests.Text("DiscountDoesNotExist"), screen); // 410
             phone.Do("answer ok");
             phone.Do("back");
 
@@ -86,7 +86,7 @@ namespace LayersApp.Tests
             typeof(DiscountExchangedViewModel).GetProperty(nameof(again.PopToRoot)).SetValue(again, (Func<Task>)(() => { popped = true; return Task.CompletedTask; }));
             phone.Run(() => _ = again.OnAppearing());
             screen = phone.Look(500);
-            Assert.Contains(ArTests.T("AlreadyUsedDiscount"), screen);
+            Assert.Contains(ArTests.Text("AlreadyUsedDiscount"), screen);
             phone.Do("answer ok");
             Assert.True(popped);
             Assert.Null(again.Discount);
@@ -99,10 +99,10 @@ namespace LayersApp.Tests
             phone.Do("tap \"Games\"");
             ArTests.SignIn(phone);
             phone.Do("link https://layers.example/share/discount/" + Guid.NewGuid());
-            Assert.Contains(ArTests.T("DiscountDoesNotExist"), phone.Screen);
+            Assert.Contains(ArTests.Text("DiscountDoesNotExist"), phone.Screen);
             phone.Do("answer ok");
             Assert.Contains("== DiscountDetailPage", phone.Screen);
-            Assert.DoesNotContain("Tap \"" + ArTests.T("Exchange") + "\"", phone.Screen);
+            Assert.DoesNotContain("Tap \"" + ArTests.Text("Exchange") + "\"", phone.Screen);
         }
 
         static ArCoinsTransactionViewModel Coins(string templateId, int amount) =>

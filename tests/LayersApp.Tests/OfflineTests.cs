@@ -161,7 +161,7 @@ namespace LayersApp.Tests
                 TestPhone.StopService();
                 phone.Do("tap 4");
                 phone.Do("answer Download Layer");
-                Assert.Contains(ArTests.T("CantDownloadWhileOffline"), phone.Screen);
+                Assert.Contains(ArTests.Text("CantDownloadWhileOffline"), phone.Screen);
                 Assert.Same(layer, detail.Layer);
             }
             finally
