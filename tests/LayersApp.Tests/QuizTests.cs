@@ -23,10 +23,10 @@ namespace LayersApp.Tests
             Open = "71000000-0000-4000-8000-000000000004";
 
         /// <summary>The answers kept on the phone.</summary>
-        static List<AnswerEntity> Kept() => OfflineTests.Stored<AnswerEntity>().ToList();
+        static List<AnswerEntity> OnPhone() => OfflineTests.Stored<AnswerEntity>().ToList();
 
         /// <summary>The answers the service holds for the logged-in user.</summary>
-        static IList<SelectedAnswer> Stored() => Task.Run(async () => await CoreInit.Container.Resolve<IServiceDataContext>().GetLayersService()
+        static IList<SelectedAnswer> OnService() => Task.Run(async () => await CoreInit.Container.Resolve<IServiceDataContext>().GetLayersService()
             .GetSelectedAnswers(await new AuthManager().GetTokenAsync(), new[] { MultipleChoice, Photo, Open })).Result;
 
         static bool Soon(Func<bool> condition)
@@ -91,10 +91,10 @@ namespace LayersApp.Tests
             phone.Do("back");
             Assert.Contains("== PopOverPage (popup) ==\n[1] Tap \"+45 points\"", phone.Screen);
 
-            var stored = Stored();
+            var stored = OnService();
             Assert.Equal(new[] { (MultipleChoice, true), (Photo, true), (Open, true) }, stored.OrderBy(a => a.QuestionId).Select(a => (a.QuestionId, a.Correct)));
             Assert.StartsWith("http://127.0.0.1:5080/files/", stored.Single(a => a.QuestionId == Photo).Url);
-            Assert.True(Soon(() => Kept().All(a => a.Sent)));
+            Assert.True(Soon(() => OnPhone().All(a => a.Sent)));
         }
 
         [Fact]
@@ -104,7 +104,7 @@ namespace LayersApp.Tests
             phone.Do("tap \"a. 1854\"");
             phone.Do("tap \"Submit answer\"");
             Assert.Contains("Label \"The answer is wrong.\"", phone.Screen);
-            Assert.False(Kept().Single().Sent); // 401: kept for later
+            Assert.False(OnPhone().Single().Sent); // 401: kept for later
             TestPhone.StopService();
             try
             {
@@ -117,12 +117,12 @@ namespace LayersApp.Tests
             {
                 TestPhone.StartService();
             }
-            Assert.Equal(2, Kept().Count(a => !a.Sent));
+            Assert.Equal(2, OnPhone().Count(a => !a.Sent));
 
             Task.Run(() => CoreInit.Container.Resolve<IAccountLogic>().CreateAccount($"quiz-{Guid.NewGuid():N}@layers.test", "Sterk-Wachtwoord1", "Quiz Speler", new DateTime(1990, 5, 17))).Wait();
             Task.Run(() => CoreInit.Container.Resolve<IAnswerLogic>().SendUnsentAnswers()).Wait();
-            Assert.True(Soon(() => Kept().All(a => a.Sent))); // the flags are written after the call returns
-            Assert.Equal(new[] { (MultipleChoice, false), (Open, true) }, Stored().OrderBy(a => a.QuestionId).Select(a => (a.QuestionId, a.Correct)));
+            Assert.True(Soon(() => OnPhone().All(a => a.Sent))); // the flags are written after the call returns
+            Assert.Equal(new[] { (MultipleChoice, false), (Open, true) }, OnService().OrderBy(a => a.QuestionId).Select(a => (a.QuestionId, a.Correct)));
         }
 
         [Fact]
@@ -134,17 +134,17 @@ namespace LayersApp.Tests
             phone.Do("tap \"b. 1897\"");
             phone.Do("tap \"Submit answer\"");
             Assert.Contains("Label \"The answer is wrong.\"", phone.Screen);
-            Assert.Equal("72000000-0000-4000-8000-000000000001", Kept().Single().AnswerId);
+            Assert.Equal("72000000-0000-4000-8000-000000000001", OnPhone().Single().AnswerId);
 
             phone.Do("tap 2");
             phone.Do("tap \"Submit answer\"");
             Assert.DoesNotContain("The answer is", phone.Screen);
-            Assert.Single(Kept());
+            Assert.Single(OnPhone());
             phone.Do("type \"Entry\" BILTHOVEN");
             phone.Do("tap \"Submit answer\"");
             Assert.Contains("Label \"The answer is correct. Congratz!\"", phone.Screen);
             Task.Run(() => CoreInit.Container.Resolve<IAnswerLogic>().SaveAnswer(Open, "72000000-0000-4000-8000-000000000005", false, 5, "Utrecht")).Wait();
-            var open = Kept().Single(a => a.QuestionId == Open);
+            var open = OnPhone().Single(a => a.QuestionId == Open);
             Assert.Equal(("BILTHOVEN", true, CoreInit.Container.Resolve<IAppSettings>().GameCode), (open.AnswerText, open.CorrectAnswer, open.GameId));
         }
 
@@ -165,7 +165,7 @@ namespace LayersApp.Tests
             phone.Do("answer Reset game");
             Assert.Contains("Do you want to delete your progress?", phone.Screen);
             phone.Do("answer yes");
-            Assert.Empty(Kept());
+            Assert.Empty(OnPhone());
         }
 
         [Fact]
@@ -178,7 +178,7 @@ namespace LayersApp.Tests
             Assert.True(File.Exists(Path.Combine(Phone.PlatformServices.DataFolder, photo)));
             Task.Run(() => answers.ResetGame()).Wait();
             Assert.False(File.Exists(Path.Combine(Phone.PlatformServices.DataFolder, photo)));
-            Assert.Empty(Kept());
+            Assert.Empty(OnPhone());
         }
     }
 }
