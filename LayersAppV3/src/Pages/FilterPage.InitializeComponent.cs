@@ -45,7 +45,7 @@ namespace LayersAppV3.Pages
             Resources.Add("TagChipView", tagChipView);
             Resources.Add("TagPlusButtonView", tagPlusButtonView);
             Resources.Add("InvertBool", invertBool);
-            Resources.Add("PersonDataTemplateSelector", new TagChipTemplateSelector
+            Resources.Add("TagChipTemplateSelector", new TagChipTemplateSelector
             {
                 Chip = tagChipView,
                 PlusButton = tagPlusButtonView
@@ -231,7 +231,7 @@ namespace LayersAppV3.Pages
 
             var tagsRow = new StackLayout { Orientation = StackOrientation.Horizontal };
             tagsRow.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Tags"));
-            BindableLayout.SetItemTemplateSelector(tagsRow, (DataTemplateSelector)Resources["PersonDataTemplateSelector"]);
+            BindableLayout.SetItemTemplateSelector(tagsRow, (DataTemplateSelector)Resources["TagChipTemplateSelector"]);
             tagsStack.Children.Add(new ScrollView { Orientation = ScrollOrientation.Horizontal, Content = tagsRow });
 
             scrollContent.Children.Add(tagsStack);
