@@ -10,13 +10,12 @@ namespace LayersAppV3.Core.Utilities
         /// </summary>
         public static PlaceBindable DefaultLocation()
         {
-            var ll = new PlaceBindable()
+            return new PlaceBindable()
             {
                 Name = "De Bilt",
                 Latitude = 52.107338,
                 Longitude = 5.186354
             };
-            return ll;
         }
 
 
