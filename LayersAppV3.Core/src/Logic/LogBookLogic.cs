@@ -60,8 +60,8 @@ namespace LayersAppV3.Core.Logic
 
             // Opened state lives only in the stored entities, so the layer's points are matched
             // against them by id.
-            var temp = await _localDataContext.GetAll<PoiEntity>();
-            var openedPoisTotal = temp
+            var storedPois = await _localDataContext.GetAll<PoiEntity>();
+            var openedPoisTotal = storedPois
                 .Where(c => c.Opened)
                 .OrderByDescending(c => c.UpdateTimeStamp)
                 .ToList();
@@ -70,17 +70,17 @@ namespace LayersAppV3.Core.Logic
             var currentLayerOpenedPois = layer.Pois.Where(c => openedPoisTotal.Any(p => p.Id == c.Id)).ToList();
             var logBookTemplates = currentLayerOpenedPois
                 .Select(poi => poi.Templates.FirstOrDefault(c => c.TemplateId == TemplateId.ARLogBookTemplateV3))
-                .Where(logbookTemp => logbookTemp != null)
-                .Select(logbookTemp => new ArLogBookTemplateViewModel(logbookTemp))
+                .Where(logBookTemplate => logBookTemplate != null)
+                .Select(logBookTemplate => new ArLogBookTemplateViewModel(logBookTemplate))
                 .ToList();
-            foreach (var temp1 in logBookTemplates)
+            foreach (var logBookItem in logBookTemplates)
             {
                 // A missing stored point gives null, which is not false, so it is not flagged as
                 // new.
-                temp1.NewItem = openedPoisTotal.FirstOrDefault(c => c.Id == temp1.Template.PoiId)?.LogBookSeen == false;
+                logBookItem.NewItem = openedPoisTotal.FirstOrDefault(c => c.Id == logBookItem.Template.PoiId)?.LogBookSeen == false;
                 // Falls back to now when no stored time stamp is found, which puts that entry
                 // first in the result.
-                temp1.UpdateTimeStamp = openedPoisTotal.FirstOrDefault(c => c.Id == temp1.Template.PoiId)?.UpdateTimeStamp ?? DateTime.UtcNow;
+                logBookItem.UpdateTimeStamp = openedPoisTotal.FirstOrDefault(c => c.Id == logBookItem.Template.PoiId)?.UpdateTimeStamp ?? DateTime.UtcNow;
             }
 
             return logBookTemplates.OrderByDescending(c => c.UpdateTimeStamp).ToList();
@@ -91,8 +91,8 @@ namespace LayersAppV3.Core.Logic
             if (layer == null)
                 return;
 
-            var temp = await _localDataContext.GetAll<PoiEntity>();
-            var openedPoisTotal = temp
+            var storedPois = await _localDataContext.GetAll<PoiEntity>();
+            var openedPoisTotal = storedPois
                 .Where(c => c.Opened && c.LayerId == layer.Id)
                 .ToList();
             // Each point is written separately; a failure partway leaves earlier points marked
