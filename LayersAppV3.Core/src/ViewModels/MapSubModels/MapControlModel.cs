@@ -630,13 +630,13 @@ namespace LayersAppV3.Core.ViewModels.MapSubModels
             OpenPoi(closestPoi);
         }
 
-        public void OpenPoi(Bindables.PoiBindable poiBinable)
+        public void OpenPoi(Bindables.PoiBindable poiBindable)
         {
             // The id is recorded before opening so a second position update arriving during the
             // open cannot queue the same POI again.
-            _openedPoiIds.Add(poiBinable.Id);
+            _openedPoiIds.Add(poiBindable.Id);
             // We need to be onthe main thread for GetOpenVideoMessage
-            MainThread.BeginInvokeOnMainThread(async () => await OpenPages(poiBinable));
+            MainThread.BeginInvokeOnMainThread(async () => await OpenPages(poiBindable));
         }
 
         private async Task SelectPin(Pin pin, bool customMove = false, bool withCarousel = false)
@@ -1112,9 +1112,9 @@ namespace LayersAppV3.Core.ViewModels.MapSubModels
             {
                 try
                 {
-                    var temp = PoiBindables.ToList();
-                    temp.AddRange(bindables);
-                    PoiBindables.ReplaceRange(temp);
+                    var allBindables = PoiBindables.ToList();
+                    allBindables.AddRange(bindables);
+                    PoiBindables.ReplaceRange(allBindables);
                     await AddRoute(false);
                     if (bindables.Any())
                     {
@@ -1251,14 +1251,14 @@ namespace LayersAppV3.Core.ViewModels.MapSubModels
                     await TryOpenSettingsAsync();
                 else
                 {
-                    var result2 = await _dialogs.ShowDialog(
+                    var dontAskAgain = await _dialogs.ShowDialog(
                     _translator.Get("AskAgainTitle"),
                     _translator.Get("AskAgainDescription"),
                     _translator.Get("Yes"),
                     _translator.Get("DontAskAgain"));
 
                     // Should not show this again
-                    if (result2)
+                    if (dontAskAgain)
                         _settings.DontAskAgainLocationAlways = true;
                 }
             }
