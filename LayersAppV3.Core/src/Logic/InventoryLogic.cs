@@ -214,14 +214,14 @@ namespace LayersAppV3.Core.Logic
             }
 
             var arPickupTemplates = basePickupTemplates.Select(c => new ArPickupItemTemplateViewModel(c)).ToList();
-            var arObjectRequired = arPickupTemplates.FirstOrDefault(c => c.ArObjectId == requiredObject.Id.ToString());
+            var requiredObjectPickup = arPickupTemplates.FirstOrDefault(c => c.ArObjectId == requiredObject.Id.ToString());
 
             var transactionTemplates = baseTransactionTemplates.Select(c => new ArItemsTransactionViewModel(c)).ToList();
-            var arObjectRequired2 = transactionTemplates.FirstOrDefault(c => c.ArObjectId == requiredObject.Id.ToString());
+            var requiredObjectTransaction = transactionTemplates.FirstOrDefault(c => c.ArObjectId == requiredObject.Id.ToString());
 
             // The required object must be defined by a pickup or transaction template in this
             // layer.
-            if (arObjectRequired == null && arObjectRequired2 == null) throw new LogicException(_translator.Get("InvalidArGame"), _translator.Get("InvalidArGameMessage"));
+            if (requiredObjectPickup == null && requiredObjectTransaction == null) throw new LogicException(_translator.Get("InvalidArGame"), _translator.Get("InvalidArGameMessage"));
 
             // Sums the Quantity of collected rows; e.g. trigger 3 with one matching row of quantity
             // 1 leaves 2 needed.
