@@ -33,12 +33,10 @@ namespace LayersAppV3.Core.ViewModels.Templates
 
         private string _audio;
         /// <summary>
-        /// The setter also writes the template record, except for the value loaded in OnAppearing,
-        /// which is not written back to the template.
+        /// The setter also writes the template record. The value loaded in OnAppearing is set on
+        /// the field only, so it is not written back to the template.
         /// </summary>
-        public string Audio { get => _audio; set { SetPropertyValue(ref _audio, value); if (!_loadingAudio) SetTemplateValue(value, TemplateField.Audio); } }
-
-        private bool _loadingAudio;
+        public string Audio { get => _audio; set { SetPropertyValue(ref _audio, value); SetTemplateValue(value, TemplateField.Audio); } }
 
         public StackLayout PlayerContainer { get; set; }
         private bool _attached = false;
@@ -80,12 +78,7 @@ namespace LayersAppV3.Core.ViewModels.Templates
 
             // Loaded only once; later appearances keep the value already set.
             if (Audio == null)
-            {
-                var loadedAudio = await GetAudioAsync();
-                _loadingAudio = true;
-                Audio = loadedAudio;
-                _loadingAudio = false;
-            }
+                SetPropertyValue(ref _audio, await GetAudioAsync(), nameof(Audio));
 
             // Added on every appearance and removed in OnDisappearing; those calls must stay
             // paired, or the handler runs more than once.
