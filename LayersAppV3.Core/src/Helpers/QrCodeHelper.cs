@@ -177,7 +177,6 @@ namespace LayersAppV3.Core.Helpers
                                             return;
                                         }
                                         await dialogs.ShowDialog(translator.Get("JoinQrSuccessTitle"), translator.Get("JoinQrSuccessMsg"), null, "OK");
-                                        _isloading = false;
                                         return;
                                     }
                                     finally
