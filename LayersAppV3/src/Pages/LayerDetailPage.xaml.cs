@@ -33,9 +33,6 @@ namespace LayersAppV3.Pages
             catch (Exception e)
             {
                 Crashes.TrackError(e);
-                // Rethrowing from an async void method raises the error on the UI context, since
-                // no caller can catch it.
-                throw;
             }
 
         }
