@@ -789,7 +789,7 @@ namespace LayersAppV3.Core.ViewModels.AugmentedReality
         }
 
         /// <summary>
-        /// This is an async void event handler, so the exception is tracked before it is rethrown.
+        /// This is an async void event handler, so the exception is tracked, not rethrown.
         /// </summary>
         private async void PositionChanged(object sender, PositionEventArgs e)
         {
@@ -800,7 +800,6 @@ namespace LayersAppV3.Core.ViewModels.AugmentedReality
             catch (Exception exception)
             {
                 Crashes.TrackError(exception);
-                throw;
             }
         }
 
