@@ -344,10 +344,8 @@ namespace LayersAppV3.Core.ViewModels.MapSubModels
                 }
             }
 
-            _initializing = true;
-            // Returning here leaves _initializing set to true, so later iOS calls keep waiting in
-            // the loop above.
             if (newLayer == null) return;
+            _initializing = true;
 
             // Pins are rebuilt only for a different layer, a lazy layer replaced by a full one, or
             // a layer whose POIs gain templates; otherwise the same layer is left as is.
