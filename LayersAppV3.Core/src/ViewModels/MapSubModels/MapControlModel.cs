@@ -781,7 +781,6 @@ namespace LayersAppV3.Core.ViewModels.MapSubModels
             } catch (Exception ex)
             {
                 Crashes.TrackError(ex);
-                throw;
             }
         }
 
