@@ -90,6 +90,15 @@ namespace LayersApp.Tests
             Assert.Equal("mailto:info@museum.example", Launcher.Opened.Last());
             phone.Do("tap \"Website |\"");
             Assert.Equal("https://museum.example/", Browser.Opened.Last());
+            var contact = (ContactTemplateViewModel)Phone.Screen.Shown.Last().BindingContext;
+            contact.ContactInformation = new ContactInformation { PhoneNumber = "+31301234567" }; // a place without WhatsApp or website
+            phone.Do("tap \"Whatsapp |\"");
+            Assert.Equal("https://api.whatsapp.com/send?phone=", Launcher.Opened.Last());
+            int before;
+            lock (Microsoft.AppCenter.Crashes.Crashes.Errors) before = Microsoft.AppCenter.Crashes.Crashes.Errors.Count;
+            phone.Do("tap \"Website |\"");
+            lock (Microsoft.AppCenter.Crashes.Crashes.Errors) // tracked, not escaped from the command
+                Assert.Contains(Microsoft.AppCenter.Crashes.Crashes.Errors.Skip(before), e => e.Error is System.ArgumentNullException);
             phone.Do("tap 2");
             Assert.Contains("== PoiCarouselPage > WebViewTemplate (modal) ==", phone.Screen);
             Assert.Contains("WebView https://museum.example/", phone.Screen);

@@ -159,14 +159,14 @@ namespace LayersAppV3.Core.ViewModels.Templates
 
         private async Task OpenWebsite()
         {
-            // Without contact information nothing happens; only malformed URLs are caught, other
-            // failures propagate.
+            // Without contact information nothing happens; only a malformed or missing URL is
+            // caught, other failures propagate.
             if (ContactInformation != null)
                 try
                 {
                     await Browser.OpenAsync(ContactInformation.Website, BrowserLaunchMode.SystemPreferred);
                 }
-                catch (UriFormatException ex)
+                catch (Exception ex) when (ex is UriFormatException || ex is ArgumentNullException)
                 {
                     var additionalData = new System.Collections.Generic.Dictionary<string, string>()
                     {
@@ -198,8 +198,8 @@ namespace LayersAppV3.Core.ViewModels.Templates
 
             {
                 // WhatsApp expects the number without a leading plus, e.g. "+31612345678" becomes
-                // "31612345678". A null Whatsapp value throws here.
-                var phone = ContactInformation?.Whatsapp.Replace("+", "");
+                // "31612345678". Without a number the link carries none.
+                var phone = ContactInformation?.Whatsapp?.Replace("+", "");
                 var url = $"https://api.whatsapp.com/send?phone={phone}";
                 await Launcher.OpenAsync(url);
             }
